@@ -1,0 +1,180 @@
+using PCLStorage;
+using System;
+using Xamarin.Forms;
+
+namespace WelroBex
+{
+    #region diff web label tabbed calendar
+
+    public class ExtLabel: Label
+    {
+        public ExtLabel()
+        {
+            // Sets the platform's default named size explicitly, so every ExtLabel starts at that
+            // size.
+            FontSize = Device.GetNamedSize(NamedSize.Default, this);
+        }
+    }
+
+    public class ExtTab : TabbedPage
+    {
+        public ExtTab()
+        {
+
+        }
+    }        
+
+    public class ExtDatePicker : DatePicker
+    {
+        public ExtDatePicker()
+        {
+
+        }
+    }
+
+    public class ExtImageCircle : Image
+    {
+        public ExtImageCircle()
+        {
+
+        }
+    }
+
+    public class ExtWebView : WebView
+    {
+        public ExtWebView()
+        {
+
+        }
+    }
+
+    public class ExtPicker : Picker
+    {
+        public ExtPicker()
+        {
+
+        }
+    }
+
+    public class ExtSwitch : Switch
+    {
+        public ExtSwitch()
+        {
+
+        }
+    }
+    #endregion
+
+    #region Events web screen
+
+    public class Events : ContentPage
+    {
+        public WebView eventswebview;
+        private string rootFolder;
+
+        public Events()
+        {
+            rootFolder = FileSystem.Current.LocalStorage.Path.ToString();
+            try
+            {
+                Title = "Events";
+                IFolder folder1 = FileSystem.Current.LocalStorage;
+
+                string strProxyUrl = "file://" + rootFolder + "/HRM/Install/testXML.html?PURL=" + EmployeeConfig.ServiceUrl + "&Mode=Events&CompanyID=" + EmployeeConfig.CompId.ToString() + "&EmployeeID=" + EmployeeConfig.EmpID.ToString();
+                string baseURL_Base = strProxyUrl.Replace(strProxyUrl.Substring(strProxyUrl.IndexOf("?")), "");
+                // Keeps the last path segment, "testXML.html", which is the name checked inside
+                // HRM/Install.
+                string tempfile = baseURL_Base.Substring(baseURL_Base.LastIndexOf("/")).Replace("/", "");
+
+                // Blocks on the storage calls so the page is built within the constructor. If
+                // HRM/Install is missing, the exception goes to the catch below, and the page then
+                // has no content.
+                IFolder rootFolder1 = folder1.GetFolderAsync("HRM/Install").Result;
+                ExistenceCheckResult exitCheck = rootFolder1.CheckExistsAsync(tempfile).Result;
+                eventswebview = new WebView
+                {
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    VerticalOptions = LayoutOptions.FillAndExpand,                    
+                };
+                string strProxyUrl1 = "file:///android_asset/FileNotFound.html";
+
+                // Only NotFound falls back to the bundled asset page. Any other result loads the
+                // local page.
+                if (exitCheck == ExistenceCheckResult.NotFound)
+                {
+                    eventswebview.Source = strProxyUrl1;
+                }
+                else
+                {
+                    eventswebview.Source = strProxyUrl;
+                }
+
+                StackLayout wv = new StackLayout();
+                wv.Children.Add(eventswebview);
+
+                Content = wv;
+            }
+            catch (Exception ex)
+            {
+                // Not awaited, because a constructor cannot await. The alert is shown over the
+                // page in place of its content.
+                DisplayAlert("Error ", ex.Message.ToString(), "Ok");
+            }
+        }
+    }
+    #endregion
+
+
+    #region HRCorner web screen
+
+    public class HRCorner : ContentPage
+    {
+
+        public WebView HRCornerswebview;
+        private string rootFolder;
+
+        public HRCorner()
+        {
+            rootFolder = FileSystem.Current.LocalStorage.Path.ToString();
+            try
+            {
+                Title = "HR Corner";
+                IFolder folder1 = FileSystem.Current.LocalStorage;
+
+                // Same layout as the Events page, with Mode set to HRCorner. The same
+                // query-stripping and file check follow.
+                string strProxyUrl = "file://" + rootFolder + "/HRM/Install/testXML.html?PURL=" + EmployeeConfig.ServiceUrl + "&Mode=HRCorner&CompanyID=" + EmployeeConfig.CompId.ToString() + "&EmployeeID=" + EmployeeConfig.EmpID.ToString();
+                string baseURL_Base = strProxyUrl.Replace(strProxyUrl.Substring(strProxyUrl.IndexOf("?")), "");
+                string tempfile = baseURL_Base.Substring(baseURL_Base.LastIndexOf("/")).Replace("/", "");
+                
+                IFolder rootFolder1 = folder1.GetFolderAsync("HRM/Install").Result;
+                ExistenceCheckResult exitCheck = rootFolder1.CheckExistsAsync(tempfile).Result;
+
+                HRCornerswebview = new WebView
+                {
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    VerticalOptions = LayoutOptions.FillAndExpand
+                };
+                string strProxyUrl1 = "file:///android_asset/FileNotFound.html";
+
+                if (exitCheck == ExistenceCheckResult.NotFound)
+                {
+                    HRCornerswebview.Source = strProxyUrl1;
+                }
+                else
+                {
+                    HRCornerswebview.Source = strProxyUrl;
+                }
+                StackLayout wv = new StackLayout();
+                wv.Children.Add(HRCornerswebview);
+
+                Content = wv;
+            }
+            catch (Exception ex)
+            {
+                DisplayAlert("Error ", ex.Message.ToString(), "Ok");
+            }
+        }
+    }
+    #endregion
+}

@@ -1,0 +1,68 @@
+using System;
+
+using Xamarin.Forms;
+using System.Net.NetworkInformation;
+using PCLStorage;
+
+namespace WelroBex
+{
+	/// <summary>
+	/// Shows the installed notices page for the signed-in employee, or the bundled not-found page
+	/// when that file is absent from HRM/Install.
+	/// </summary>
+	public class ManagementCorner : ContentPage
+    {
+        public WebView MgmtCornerswebview;
+        string rootFolder;
+        public ManagementCorner()
+		{
+            rootFolder = FileSystem.Current.LocalStorage.Path.ToString();
+            try
+			{
+                Title = "Management Corner";
+
+                string fileName = "file://" + rootFolder + "/HRM/Install/testXML.html?PURL=" + EmployeeConfig.ServiceUrl + "&Mode=mgmtcorner&CompanyID=" + EmployeeConfig.CompId + "&EmployeeID=" + EmployeeConfig.EmpID;
+
+                IFolder rootFolder1 = FileSystem.Current.LocalStorage;
+
+                // Strips everything from the first "?" so the existence check sees only the file
+                // path, e.g. ".../testXML.html?PURL=..." becomes ".../testXML.html".
+                string fUrl = fileName.Replace(fileName.Substring(fileName.IndexOf("?")), "");
+                string fName = fUrl.Substring(fUrl.LastIndexOf("/")).Replace("/", "");
+
+                // Blocks on the async calls; any failure, including a missing HRM/Install folder,
+                // lands in the catch below.
+                IFolder folder = rootFolder1.GetFolderAsync("HRM/Install").Result;
+
+                ExistenceCheckResult result = folder.CheckExistsAsync(fName).Result;
+
+                MgmtCornerswebview = new WebView
+				{
+					HorizontalOptions = LayoutOptions.FillAndExpand,
+					VerticalOptions = LayoutOptions.FillAndExpand,
+				};
+                
+                String NotValid = "file:///android_asset/FileNotFound.html";
+                if (result == ExistenceCheckResult.NotFound)
+                {
+                 MgmtCornerswebview.Source = NotValid; }
+            else
+            {
+                MgmtCornerswebview.Source = fileName;
+                }
+            StackLayout wv = new StackLayout();
+				wv.Children.Add(MgmtCornerswebview);
+				Content = wv;
+
+			}
+			catch (Exception ex)
+			{
+				// The alert is not awaited, so the constructor returns with no content set.
+				DisplayAlert("Error ",ex.Message.ToString(),"Ok");
+			}
+		}
+
+
+
+	}
+}
