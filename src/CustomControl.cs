@@ -16,6 +16,30 @@ namespace WelroBex
         }
     }
 
+    public class ExtEntry : Entry
+    {
+        public ExtEntry()
+        {
+
+        }
+    }
+
+    public class ExtButton : Button
+    {
+        public ExtButton()
+        {
+
+        }
+    }
+
+    public class CircularProgressControl : ProgressBar
+    {
+        public CircularProgressControl()
+        {
+
+        }
+    }
+
     public class ExtTab : TabbedPage
     {
         public ExtTab()

@@ -92,7 +92,8 @@ namespace WelroBex
                                 IsLink = Convert.ToBoolean((SearchArray[j]["IsLink"].ToString().Trim('"')).ToString()),
                                 ActualFileName = (SearchArray[j]["ActualFileName"].ToString().Trim('"')).ToString(),
                                 IconSource = (SearchArray[j]["IconSource"].ToString().Trim('"')).ToString(),
-                                IsPersonal = Convert.ToBoolean((SearchArray[j]["IsPersonal"].ToString().Trim('"')).ToString())
+                                IsPersonal = Convert.ToBoolean((SearchArray[j]["IsPersonal"].ToString().Trim('"')).ToString()),
+                                Description = SearchArray[j].Value<string>("Description") ?? ""
                             });
                         }
 
@@ -153,9 +154,8 @@ namespace WelroBex
                 // trimmed down to just the matching rows. Because the group-name test sits inside
                 // Any, a group with no documents never shows, even when its name matches.
                 this.lstviewDownloadTopics.ItemsSource = this.grouped.Where(o => o.Any(p => {
-                    // This handler also reads Description, which the constructor never fills. If
-                    // Description stays null, ToLower throws here and nothing catches it in this
-                    // handler. The text-changed handler below does not read Description.
+                    // This handler also reads Description, which the constructor fills with the
+                    // server's text or "". The text-changed handler below does not read it.
                     return (p.DocItemName.ToLower().Contains(this.Search.Text.ToLower()) || p.Description.ToLower().Contains(this.Search.Text.ToLower()) || o.DocGroupName.ToLower().Contains(this.Search.Text.ToLower()));
                 }));
             }

@@ -1,4 +1,3 @@
-using HRM.ViewModels;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.Connectivity;

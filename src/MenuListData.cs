@@ -29,56 +29,58 @@ namespace WelroBex
     }
 
     /// <summary>
-    /// Builds one menu entry per server-supplied entry, in server order, at construction time.
+    /// Builds one menu entry per entry of a menu group's Menus, in server order, at construction time.
     /// </summary>
     public class MenuListData : List<MenuItem>
     {
         string rootFolder = FileSystem.Current.LocalStorage.Path.ToString();
-        public MenuListData()
+        JArray Menus;
+        public MenuListData(JArray menus)
         {
+            Menus = menus;
             AddMenuData();
         }
         
         public void AddMenuData()
         {
             
-            for (int i = 0; i < EmployeeConfig.MenuListData.Count; i++)
+            for (int i = 0; i < Menus.Count; i++)
             {
                 string s = "";
                 // Codes are compared case-insensitively after trimming quotes, since
                 // JToken.ToString keeps the JSON quotes of string values.
-                if (EmployeeConfig.MenuListData[i]["MenuCode"].ToString().Trim('"').ToLower() == "Att".ToLower())
+                if (Menus[i]["MenuCode"].ToString().Trim('"').ToLower() == "Att".ToLower())
                 {
                     // Attendance entries get no Url, so they do not link to an installed page.
                     MenuItem m1 = new MenuItem();
-                    m1.Title = EmployeeConfig.MenuListData[i]["MenuTitle"].ToString().Trim('"');
-                    m1.Value = EmployeeConfig.MenuListData[i]["MenuCode"].ToString().Trim('"');
-                    m1.IconSource = EmployeeConfig.MenuListData[i]["MenuImage"].ToString().Trim('"');
-                    m1.QueryString= EmployeeConfig.MenuListData[i]["QueryString"].ToString().Trim('"');
+                    m1.Title = Menus[i]["MenuTitle"].ToString().Trim('"');
+                    m1.Value = Menus[i]["MenuCode"].ToString().Trim('"');
+                    m1.IconSource = Menus[i]["MenuImage"].ToString().Trim('"');
+                    m1.QueryString= Menus[i]["QueryString"].ToString().Trim('"');
                     this.Add(m1);
                 }
-                else if (EmployeeConfig.MenuListData[i]["MenuCode"].ToString().Trim('"').ToLower() == "Notification".ToLower())
+                else if (Menus[i]["MenuCode"].ToString().Trim('"').ToLower() == "Notification".ToLower())
                 {
                     MenuItem m1 = new MenuItem();
-                    m1.Title = EmployeeConfig.MenuListData[i]["MenuTitle"].ToString().Trim('"');
-                    m1.Value = EmployeeConfig.MenuListData[i]["MenuCode"].ToString().Trim('"');
-                    m1.IconSource = EmployeeConfig.MenuListData[i]["MenuImage"].ToString().Trim('"');
-                    m1.QueryString = EmployeeConfig.MenuListData[i]["QueryString"].ToString().Trim('"');
+                    m1.Title = Menus[i]["MenuTitle"].ToString().Trim('"');
+                    m1.Value = Menus[i]["MenuCode"].ToString().Trim('"');
+                    m1.IconSource = Menus[i]["MenuImage"].ToString().Trim('"');
+                    m1.QueryString = Menus[i]["QueryString"].ToString().Trim('"');
                     
                     // Notification links always open the first tab: "&tb=tab_default_1" is
                     // inserted between the service URL and the server's QueryString, which is
                     // appended without its own separator.
-                    m1.Url = "file://" +rootFolder +"/HRM/Install/" + EmployeeConfig.MenuListData[i]["MenuUrl"].ToString().Trim('"') + "?PURL=" + EmployeeConfig.ServiceUrl + "&tb=tab_default_1" + EmployeeConfig.MenuListData[i]["QueryString"].ToString().Trim('"');
+                    m1.Url = "file://" +rootFolder +"/HRM/Install/" + Menus[i]["MenuUrl"].ToString().Trim('"') + "?PURL=" + EmployeeConfig.ServiceUrl + "&tb=tab_default_1" + Menus[i]["QueryString"].ToString().Trim('"');
                     this.Add(m1);
                 }
 
-                else if (EmployeeConfig.MenuListData[i]["MenuCode"].ToString().ToLower() == "LogOut".ToLower())
+                else if (Menus[i]["MenuCode"].ToString().ToLower() == "LogOut".ToLower())
                 {
                     MenuItem m1 = new MenuItem();
-                    m1.Title = EmployeeConfig.MenuListData[i]["MenuTitle"].ToString().Trim('"');
-                    m1.Value = EmployeeConfig.MenuListData[i]["MenuCode"].ToString().Trim('"');
-                    m1.IconSource = EmployeeConfig.MenuListData[i]["MenuImage"].ToString().Trim('"');
-                    m1.QueryString = EmployeeConfig.MenuListData[i]["QueryString"].ToString().Trim('"');
+                    m1.Title = Menus[i]["MenuTitle"].ToString().Trim('"');
+                    m1.Value = Menus[i]["MenuCode"].ToString().Trim('"');
+                    m1.IconSource = Menus[i]["MenuImage"].ToString().Trim('"');
+                    m1.QueryString = Menus[i]["QueryString"].ToString().Trim('"');
                     this.Add(m1);
                 }
 
@@ -89,11 +91,11 @@ namespace WelroBex
                     MenuItem m1 = new MenuItem();
                     // A missing field on an entry makes the indexer return null and the ToString
                     // call throw, ending the whole menu build.
-                    m1.Title = EmployeeConfig.MenuListData[i]["MenuTitle"].ToString().Trim('"');
-                    m1.Value = EmployeeConfig.MenuListData[i]["MenuCode"].ToString().Trim('"');
-                    m1.IconSource = EmployeeConfig.MenuListData[i]["MenuImage"].ToString().Trim('"');
-                    m1.QueryString = EmployeeConfig.MenuListData[i]["QueryString"].ToString().Trim('"');
-                    m1.Url = "file://" + rootFolder + "/HRM/Install/" + EmployeeConfig.MenuListData[i]["MenuUrl"].ToString().Trim('"') + "?PURL=" + EmployeeConfig.ServiceUrl + EmployeeConfig.MenuListData[i]["QueryString"].ToString().Trim('"');
+                    m1.Title = Menus[i]["MenuTitle"].ToString().Trim('"');
+                    m1.Value = Menus[i]["MenuCode"].ToString().Trim('"');
+                    m1.IconSource = Menus[i]["MenuImage"].ToString().Trim('"');
+                    m1.QueryString = Menus[i]["QueryString"].ToString().Trim('"');
+                    m1.Url = "file://" + rootFolder + "/HRM/Install/" + Menus[i]["MenuUrl"].ToString().Trim('"') + "?PURL=" + EmployeeConfig.ServiceUrl + Menus[i]["QueryString"].ToString().Trim('"');
 
                     this.Add(m1);
                 }

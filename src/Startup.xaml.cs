@@ -338,9 +338,9 @@ namespace WelroBex
                             EmployeeConfig.FolderName = "easypay";
                         EmployeeConfig.SettingUrl = txtHostUrl.Text;
 
-                        // ServiceUrl has no trailing slash here, so the request path is appended
-                        // directly after the host name.
-                        EmployeeConfig.ServiceUrl = EmployeeConfig.AppUrl;
+                        // ServiceUrl is the folder's services root and ends in a slash, so each
+                        // request path is appended directly after it.
+                        EmployeeConfig.ServiceUrl = EmployeeConfig.AppUrl + "/" + EmployeeConfig.FolderName + "/HRM_APP/Services/";
                         // The server replies either with ShowLogin true (proceed) or with flags
                         // naming which extra fields it needs; the query carries blank values for
                         // fields not yet shown. %22 is a URL-encoded double quote, so regData is a

@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using System.Net.Http;
 using System.IO;
-using Xamarin.Forms.Maps;
 using PCLStorage;
 using Newtonsoft.Json.Linq;
 using Android;

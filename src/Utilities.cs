@@ -19,6 +19,12 @@ namespace WelroBex
         string GetIdentifier();
     }
 
+    public interface IDownloadManager
+    {
+        object CheckLatestFileVersion(string fileVersion, string apkVersion);
+        bool Download(string url, string fileName);
+    }
+
     public interface IErrorLogManager
     {
         void WriteErrorLog(string FileName, string errmsg);

@@ -1,0 +1,262 @@
+// Stand-in for the Android device and Xamarin.Forms' Android platform: the platform services
+// that Xamarin.Forms needs, what the Android head hands in, alerts, and the page on screen.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Rg.Plugins.Popup.Services;
+using WelroBex;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace AndroidHost
+{
+    public static class Platform
+    {
+        static readonly object subscriber = new object();
+        static readonly List<AlertArguments> pending = new List<AlertArguments>();
+
+        /// <summary>Every alert raised so far, as printed.</summary>
+        public static readonly List<string> Alerts = new List<string>();
+
+        /// <summary>Where alerts and opened links are printed.</summary>
+        public static Action<string> Output = Console.WriteLine;
+
+        static bool initialized;
+
+        public static void Init()
+        {
+            if (initialized)
+                return;
+            initialized = true;
+            Device.PlatformServices = new PlatformServices();
+            Device.Info = new HostDeviceInfo();
+            DependencyService.Register<ISystemResourcesProvider, SystemResources>();
+            DependencyService.Register<IClearWebViewCache, ClearWebViewCache>();
+            MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, args) => OnAlert(args));
+        }
+
+        static void OnAlert(AlertArguments args)
+        {
+            string line = "alert " + args.Title + ": " + args.Message + " [" + string.Join("/", new[] { args.Accept, args.Cancel }.Where(b => b != null)) + "]";
+            lock (pending)
+            {
+                Alerts.Add(line);
+                if (args.Accept != null && args.Cancel != null)
+                    pending.Add(args);
+            }
+            Output(line);
+            if (args.Accept == null || args.Cancel == null)
+                args.SetResult(false);
+        }
+
+        public static bool HasPendingAlert
+        {
+            get { lock (pending) return pending.Count > 0; }
+        }
+
+        /// <summary>
+        /// Presses the button with this text on the oldest two-button alert still open; false when
+        /// none is open.
+        /// </summary>
+        public static bool Answer(string button)
+        {
+            AlertArguments args;
+            lock (pending)
+            {
+                if (pending.Count == 0)
+                    return false;
+                args = pending[0];
+                pending.RemoveAt(0);
+            }
+            args.SetResult(button == args.Accept);
+            return true;
+        }
+
+        /// <summary>The top popup, else the top modal page, else the main page.</summary>
+        public static Page TopLevelPage()
+        {
+            IReadOnlyList<Rg.Plugins.Popup.Pages.PopupPage> popups = PopupNavigation.Instance.PopupStack;
+            if (popups.Count > 0)
+                return popups[popups.Count - 1];
+            IReadOnlyList<Page> modals = Application.Current.NavigationProxy.ModalStack;
+            return modals.Count > 0 ? modals[modals.Count - 1] : Application.Current.MainPage;
+        }
+
+        /// <summary>
+        /// The page on screen: inside the top-level page, a NavigationPage's current page, a
+        /// TabbedPage's current tab, a MasterDetailPage's detail (its master while presented).
+        /// Each page on the way is enabled, so that its alerts reach the host.
+        /// </summary>
+        public static Page ScreenPage()
+        {
+            Page page = TopLevelPage();
+            while (true)
+            {
+                page.IsPlatformEnabled = true;
+                if (page is NavigationPage navigation)
+                    page = navigation.CurrentPage;
+                else if (page is TabbedPage tabs)
+                    page = tabs.CurrentPage;
+                else if (page is MasterDetailPage masterDetail)
+                    page = masterDetail.IsPresented ? masterDetail.Master : masterDetail.Detail;
+                else
+                    return page;
+            }
+        }
+    }
+
+    class PlatformServices : IPlatformServices
+    {
+        static readonly List<Timer> timers = new List<Timer>();
+
+        public bool IsInvokeRequired => false;
+
+        public OSAppTheme RequestedTheme => OSAppTheme.Light;
+
+        public string RuntimePlatform => Device.Android;
+
+        public void BeginInvokeOnMainThread(Action action)
+        {
+            action();
+        }
+
+        public Ticker CreateTicker()
+        {
+            return new HostTicker();
+        }
+
+        public Assembly[] GetAssemblies()
+        {
+            return AppDomain.CurrentDomain.GetAssemblies();
+        }
+
+        public string GetHash(string input)
+        {
+            return GetMD5Hash(input);
+        }
+
+        public string GetMD5Hash(string input)
+        {
+            return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input)));
+        }
+
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
+        {
+            switch (size)
+            {
+                case NamedSize.Micro: return 10;
+                case NamedSize.Small: return 12;
+                case NamedSize.Medium: return 16;
+                case NamedSize.Large: return 20;
+                default: return 14;
+            }
+        }
+
+        public Color GetNamedColor(string name)
+        {
+            return Color.Default;
+        }
+
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
+        {
+            return new HttpClient().GetStreamAsync(uri, cancellationToken);
+        }
+
+        public IIsolatedStorageFile GetUserStoreForApplication()
+        {
+            throw new NotSupportedException("No isolated storage on the phone stand-in");
+        }
+
+        public void OpenUriAction(Uri uri)
+        {
+            Platform.Output("open " + uri);
+        }
+
+        /// <summary>Calls back on a timer while the callback returns true.</summary>
+        public void StartTimer(TimeSpan interval, Func<bool> callback)
+        {
+            Timer timer = null;
+            timer = new Timer(_ =>
+            {
+                if (!callback())
+                {
+                    lock (timers)
+                        timers.Remove(timer);
+                    timer.Dispose();
+                }
+            });
+            lock (timers)
+                timers.Add(timer);
+            timer.Change(interval, interval);
+        }
+
+        public void QuitApplication()
+        {
+            Environment.Exit(0);
+        }
+
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
+        {
+            return new SizeRequest(new Size(100, 20));
+        }
+    }
+
+    class HostTicker : Ticker
+    {
+        Timer timer;
+
+        protected override void EnableTimer()
+        {
+            timer = new Timer(_ => SendSignals(), null, 16, 16);
+        }
+
+        protected override void DisableTimer()
+        {
+            timer?.Dispose();
+            timer = null;
+        }
+    }
+
+    class HostDeviceInfo : DeviceInfo
+    {
+        public override Size PixelScreenSize => new Size(1080, 1920);
+
+        public override Size ScaledScreenSize => new Size(360, 640);
+
+        public override double ScalingFactor => 3;
+    }
+
+    class SystemResources : ISystemResourcesProvider
+    {
+        public IResourceDictionary GetSystemResources()
+        {
+            return new ResourceDictionary();
+        }
+    }
+
+    /// <summary>There is no web view cache on the phone stand-in, so there is nothing to clear.</summary>
+    class ClearWebViewCache : IClearWebViewCache
+    {
+        void IClearWebViewCache.ClearWebViewCache()
+        {
+        }
+
+        public string CookiesStartSync(string Url)
+        {
+            return "";
+        }
+
+        public void SavePdf(string filename, byte[] data)
+        {
+            string folder = PCLStorage.FileSystem.Current.LocalStorage.CreateFolderAsync("Download", PCLStorage.CreationCollisionOption.OpenIfExists).Result.Path;
+            File.WriteAllBytes(Path.Combine(folder, filename), data);
+        }
+    }
+}
