@@ -92,11 +92,19 @@ namespace AndroidHost
         /// <summary>
         /// The page on screen: inside the top-level page, a NavigationPage's current page, a
         /// TabbedPage's current tab, a MasterDetailPage's detail (its master while presented).
-        /// Each page on the way is enabled, so that its alerts reach the host.
+        /// Each page on the way, and beneath it under modal pages and popups, is enabled, so
+        /// that its alerts reach the host.
         /// </summary>
         public static Page ScreenPage()
         {
-            Page page = TopLevelPage();
+            Page shown = null;
+            foreach (Page layer in new[] { Application.Current.MainPage }.Concat(Application.Current.NavigationProxy.ModalStack).Concat(PopupNavigation.Instance.PopupStack))
+                shown = Shown(layer);
+            return shown;
+        }
+
+        static Page Shown(Page page)
+        {
             while (true)
             {
                 page.IsPlatformEnabled = true;
