@@ -90,12 +90,7 @@ namespace WelroBex
                 object value = typeof(EmployeeConfig).GetProperty(name).GetValue(null);
                 settings[name] = value == null ? JValue.CreateNull() : JToken.FromObject(value);
             }
-            IFile file = FileSystem.Current.LocalStorage.CreateFileAsync(FileName, CreationCollisionOption.ReplaceExisting).Result;
-            using (Stream stream = file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite).Result)
-            using (StreamWriter writer = new StreamWriter(stream))
-            {
-                writer.Write(settings.ToString());
-            }
+            WriteLocalFile(FileName, settings.ToString());
         }
 
         /// <summary>
@@ -103,19 +98,38 @@ namespace WelroBex
         /// </summary>
         public static void Load()
         {
-            IFolder folder = FileSystem.Current.LocalStorage;
-            if (folder.CheckExistsAsync(FileName).Result != ExistenceCheckResult.FileExists)
+            string saved = ReadLocalFile(FileName);
+            if (saved == null)
                 return;
-            JObject settings;
-            using (Stream stream = folder.GetFileAsync(FileName).Result.OpenAsync(PCLStorage.FileAccess.Read).Result)
-            using (StreamReader reader = new StreamReader(stream))
-            {
-                settings = JObject.Parse(reader.ReadToEnd());
-            }
-            foreach (JProperty value in settings.Properties())
+            foreach (JProperty value in JObject.Parse(saved).Properties())
             {
                 var property = typeof(EmployeeConfig).GetProperty(value.Name);
                 property.SetValue(null, value.Value.ToObject(property.PropertyType));
+            }
+        }
+
+        /// <summary>
+        /// The text of a file in local storage, or null when there is no such file.
+        /// </summary>
+        internal static string ReadLocalFile(string name)
+        {
+            IFolder folder = FileSystem.Current.LocalStorage;
+            if (folder.CheckExistsAsync(name).Result != ExistenceCheckResult.FileExists)
+                return null;
+            using (Stream stream = folder.GetFileAsync(name).Result.OpenAsync(PCLStorage.FileAccess.Read).Result)
+            using (StreamReader reader = new StreamReader(stream))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
+        internal static void WriteLocalFile(string name, string text)
+        {
+            IFile file = FileSystem.Current.LocalStorage.CreateFileAsync(name, CreationCollisionOption.ReplaceExisting).Result;
+            using (Stream stream = file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite).Result)
+            using (StreamWriter writer = new StreamWriter(stream))
+            {
+                writer.Write(text);
             }
         }
 

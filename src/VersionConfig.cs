@@ -1,6 +1,4 @@
-using System.IO;
 using Newtonsoft.Json.Linq;
-using PCLStorage;
 
 namespace WelroBex
 {
@@ -19,17 +17,13 @@ namespace WelroBex
 
         public static void LoadVersionConfig()
         {
-            IFolder folder = FileSystem.Current.LocalStorage;
-            if (folder.CheckExistsAsync(FileName).Result != ExistenceCheckResult.FileExists)
+            string saved = EmployeeConfig.ReadLocalFile(FileName);
+            if (saved == null)
                 return;
-            using (Stream stream = folder.GetFileAsync(FileName).Result.OpenAsync(PCLStorage.FileAccess.Read).Result)
-            using (StreamReader reader = new StreamReader(stream))
-            {
-                JObject versions = JObject.Parse(reader.ReadToEnd());
-                FileVersion_Install = (string)versions["FileVersion_Install"];
-                FileVersion_Update = (string)versions["FileVersion_Update"];
-                UpdateRequired = (bool)versions["UpdateRequired"];
-            }
+            JObject versions = JObject.Parse(saved);
+            FileVersion_Install = (string)versions["FileVersion_Install"];
+            FileVersion_Update = (string)versions["FileVersion_Update"];
+            UpdateRequired = (bool)versions["UpdateRequired"];
         }
 
         public static void SaveVersionConfig()
@@ -40,12 +34,7 @@ namespace WelroBex
                 ["FileVersion_Update"] = FileVersion_Update,
                 ["UpdateRequired"] = UpdateRequired
             };
-            IFile file = FileSystem.Current.LocalStorage.CreateFileAsync(FileName, CreationCollisionOption.ReplaceExisting).Result;
-            using (Stream stream = file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite).Result)
-            using (StreamWriter writer = new StreamWriter(stream))
-            {
-                writer.Write(versions.ToString());
-            }
+            EmployeeConfig.WriteLocalFile(FileName, versions.ToString());
         }
     }
 }

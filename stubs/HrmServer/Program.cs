@@ -308,6 +308,8 @@ namespace HrmServer
             return Json(new { IsSuccess = true, ExceptionMsg = "", MyCalenderData = rows, Legends = legends });
         }
 
+        static string NetPay(JsonNode slip) => ((decimal)slip["Gross"] - (decimal)slip["Deduction"]).ToString(CultureInfo.InvariantCulture);
+
         static string PaySlipHistoryUpdated(JsonNode info)
         {
             return Json(List("PaySlips").Where(p => Text(p, "EmployeeID") == Text(info, "EmployeeID")).Select(p => new
@@ -318,7 +320,7 @@ namespace HrmServer
                 PayDays = Text(p, "PayDays"),
                 Gross = Text(p, "Gross"),
                 Deduction = Text(p, "Deduction"),
-                NetPay = ((decimal)p["Gross"] - (decimal)p["Deduction"]).ToString(CultureInfo.InvariantCulture),
+                NetPay = NetPay(p),
                 DisplayHeadID = Text(p, "DisplayHeadID"),
                 SalaryPaymentID = Text(p, "SalaryPaymentID")
             }));
@@ -339,7 +341,7 @@ namespace HrmServer
                 "Pay days: " + Text(slip, "PayDays"),
                 "Gross: " + Text(slip, "Gross"),
                 "Deduction: " + Text(slip, "Deduction"),
-                "Net pay: " + ((decimal)slip["Gross"] - (decimal)slip["Deduction"]).ToString(CultureInfo.InvariantCulture)
+                "Net pay: " + NetPay(slip)
             }));
             return "mycallback(" + Json(new { IsSuccess = true, DownloadPath = name }) + ")";
         }
