@@ -1,7 +1,9 @@
 // Stand-in for the Android device and Xamarin.Forms' Android platform: the platform services
 // that Xamarin.Forms needs, what the Android head hands in, alerts, and the page on screen.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -30,8 +32,19 @@ namespace AndroidHost
 
         static bool initialized;
 
+        static readonly BlockingCollection<Action> posted = new BlockingCollection<Action>();
+
+        static Thread mainThread;
+
+        /// <summary>
+        /// Sets up the platform once, and makes the calling thread the phone's main (UI) thread:
+        /// what the app hands to the main thread, and the awaits that it starts there, run on this
+        /// thread, one at a time, while it waits in <see cref="Pump"/>.
+        /// </summary>
         public static void Init()
         {
+            mainThread = Thread.CurrentThread;
+            SynchronizationContext.SetSynchronizationContext(new MainThreadContext());
             if (initialized)
                 return;
             initialized = true;
@@ -54,6 +67,25 @@ namespace AndroidHost
             Output(line);
             if (args.Accept == null || args.Cancel == null)
                 args.SetResult(false);
+        }
+
+        public static bool OnMainThread => Thread.CurrentThread == mainThread;
+
+        public static void Post(Action action)
+        {
+            posted.Add(action);
+        }
+
+        /// <summary>Runs what is handed to the main thread, for this long.</summary>
+        public static void Pump(int milliseconds)
+        {
+            var clock = Stopwatch.StartNew();
+            int left;
+            while ((left = milliseconds - (int)clock.ElapsedMilliseconds) > 0)
+            {
+                if (posted.TryTake(out Action action, left))
+                    action();
+            }
         }
 
         public static bool HasPendingAlert
@@ -120,11 +152,24 @@ namespace AndroidHost
         }
     }
 
+    class MainThreadContext : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            Platform.Post(() => d(state));
+        }
+
+        public override SynchronizationContext CreateCopy()
+        {
+            return this;
+        }
+    }
+
     class PlatformServices : IPlatformServices
     {
         static readonly List<Timer> timers = new List<Timer>();
 
-        public bool IsInvokeRequired => false;
+        public bool IsInvokeRequired => !Platform.OnMainThread;
 
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
@@ -132,7 +177,10 @@ namespace AndroidHost
 
         public void BeginInvokeOnMainThread(Action action)
         {
-            action();
+            if (Platform.OnMainThread)
+                action();
+            else
+                Platform.Post(action);
         }
 
         public Ticker CreateTicker()
@@ -187,22 +235,24 @@ namespace AndroidHost
             Platform.Output("open " + uri);
         }
 
-        /// <summary>Calls back on a timer while the callback returns true.</summary>
+        /// <summary>Calls back on the main thread, an interval after the last call, while the callback returns true.</summary>
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
-            timer = new Timer(_ =>
+            timer = new Timer(_ => Platform.Post(() =>
             {
-                if (!callback())
+                if (callback())
                 {
-                    lock (timers)
-                        timers.Remove(timer);
-                    timer.Dispose();
+                    timer.Change(interval, Timeout.InfiniteTimeSpan);
+                    return;
                 }
-            });
+                lock (timers)
+                    timers.Remove(timer);
+                timer.Dispose();
+            }));
             lock (timers)
                 timers.Add(timer);
-            timer.Change(interval, interval);
+            timer.Change(interval, Timeout.InfiniteTimeSpan);
         }
 
         public void QuitApplication()
@@ -222,7 +272,7 @@ namespace AndroidHost
 
         protected override void EnableTimer()
         {
-            timer = new Timer(_ => SendSignals(), null, 16, 16);
+            timer = new Timer(_ => Platform.Post(() => SendSignals()), null, 16, 16);
         }
 
         protected override void DisableTimer()

@@ -3,6 +3,7 @@
 // takes typed commands in place of touches (see README.md).
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 
 using System.Linq;
@@ -16,13 +17,22 @@ namespace AndroidHost
 {
     static class Program
     {
+        static readonly BlockingCollection<string> input = new BlockingCollection<string>();
+
         static void Main()
         {
             Platform.Init();
+            new Thread(() =>
+            {
+                string typed;
+                while ((typed = Console.ReadLine()) != null)
+                    input.Add(typed);
+                input.CompleteAdding();
+            }) { IsBackground = true }.Start();
             new App();
             Show();
             string line;
-            while ((line = Console.ReadLine()) != null)
+            while ((line = NextLine()) != null)
             {
                 line = line.Trim();
                 if (line == "quit")
@@ -39,6 +49,19 @@ namespace AndroidHost
                 Settle();
                 Show();
             }
+        }
+
+        /// <summary>The next typed line, the main thread running what it is handed meanwhile; null at the end of input.</summary>
+        static string NextLine()
+        {
+            string line;
+            while (!input.TryTake(out line))
+            {
+                if (input.IsCompleted)
+                    return null;
+                Platform.Pump(50);
+            }
+            return line;
         }
 
         static void Run(string line)
@@ -102,11 +125,11 @@ namespace AndroidHost
         static void Settle()
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
-            Thread.Sleep(100);
+            Platform.Pump(100);
             while (clock.Elapsed.TotalSeconds < 5 && !Platform.HasPendingAlert
                 && (PopupNavigation.Instance.PopupStack.Count > 0
                     || Views(Platform.ScreenPage(), false).OfType<ActivityIndicator>().Any(a => a.IsRunning)))
-                Thread.Sleep(50);
+                Platform.Pump(50);
         }
 
         static void TapRow(ListView list, int index)

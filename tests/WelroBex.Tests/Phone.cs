@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using AndroidHost;
 using PCLStorage;
 using WelroBex;
@@ -36,14 +35,14 @@ namespace WelroBex.Tests
             HrmServer.Server.Start(port);
             Host = "127.0.0.1:" + port;
             Platform.Output = line => { lock (Opened) Opened.Add(line); };
-            Platform.Init();
         }
 
         public static string Storage => FileSystem.Current.LocalStorage.Path;
 
-        /// <summary>The app as newly installed: no saved files, no settings in memory, no alerts.</summary>
+        /// <summary>The app as newly installed: no saved files, no settings in memory, no alerts; this test's thread is the phone's main thread.</summary>
         public static void Fresh()
         {
+            Platform.Init();
             foreach (string entry in Directory.GetFileSystemEntries(Storage))
             {
                 if (Directory.Exists(entry))
@@ -65,7 +64,7 @@ namespace WelroBex.Tests
 
         public static string LastAlert => Platform.Alerts.LastOrDefault();
 
-        /// <summary>Waits for the condition, putting the page on top on screen as the phone does.</summary>
+        /// <summary>Waits for the condition, putting the page on top on screen and running the main thread as the phone does.</summary>
         public static void Until(Func<bool> condition, string what)
         {
             var clock = Stopwatch.StartNew();
@@ -74,7 +73,7 @@ namespace WelroBex.Tests
                 Platform.ScreenPage();
                 if (clock.Elapsed.TotalSeconds > 20)
                     throw new TimeoutException("waited for " + what);
-                Thread.Sleep(20);
+                Platform.Pump(20);
             }
         }
 
