@@ -266,19 +266,25 @@ namespace AndroidHost
         }
     }
 
+    /// <summary>Animation frames every 16 ms on the main thread, by the platform's StartTimer.</summary>
     class HostTicker : Ticker
     {
-        Timer timer;
+        bool enabled;
 
         protected override void EnableTimer()
         {
-            timer = new Timer(_ => Platform.Post(() => SendSignals()), null, 16, 16);
+            enabled = true;
+            Device.StartTimer(TimeSpan.FromMilliseconds(16), () =>
+            {
+                if (enabled)
+                    SendSignals();
+                return enabled;
+            });
         }
 
         protected override void DisableTimer()
         {
-            timer?.Dispose();
-            timer = null;
+            enabled = false;
         }
     }
 
