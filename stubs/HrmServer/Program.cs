@@ -269,14 +269,14 @@ namespace HrmServer
 
         static DateTime Date(JsonNode node, string name) => DateTime.ParseExact(Text(node, name), "yyyy-MM-dd", CultureInfo.InvariantCulture);
 
-        /// <summary>A row for each day from StartDate up to CurrentDate, and each type's count.</summary>
+        /// <summary>A row for each day from StartDate to EndDate up to the server's today, and each type's count.</summary>
         static string GetMyCalenderData(JsonNode info)
         {
             JsonNode employee = Employee(Text(info, "companycode"), Text(info, "dbname"), Text(info, "loginuserid"));
             if (employee == null || Text(employee, "Password") != Text(info, "pswd"))
                 return Json(new { IsSuccess = false, ExceptionMsg = "Invalid Login ID or Password" });
             string id = Text(employee, "EmployeeID");
-            DateTime end = Date(info, "EndDate") < Date(info, "CurrentDate") ? Date(info, "EndDate") : Date(info, "CurrentDate");
+            DateTime end = Date(info, "EndDate") < DateTime.Today ? Date(info, "EndDate") : DateTime.Today;
             var rows = new List<Dictionary<string, string>>();
             for (DateTime day = Date(info, "StartDate"); day <= end; day = day.AddDays(1))
             {

@@ -105,12 +105,12 @@ namespace WelroBex.Tests
             Assert.StartsWith("Date : 01 - " + today.ToString("MM - yyyy"), label.Text);
             Assert.Equal(calendar.SelectedEntery, label.Text);
 
-            // Another month: the app asks for its first day only, as CurrentDate.
+            // A past month: every day of it.
             var left = (Button)((Grid)calendar.Content).Children.First(v => v is Button b && b.Text == "<");
             left.SendClicked();
             DateTime previous = today.AddMonths(-1);
             Until(() => calendar.SpecialDates.Any(d => d.Date.Month == previous.Month), "the previous month");
-            Assert.Equal(new DateTime(previous.Year, previous.Month, 1), calendar.SpecialDates.Single().Date);
+            Assert.Equal(Enumerable.Range(1, DateTime.DaysInMonth(previous.Year, previous.Month)), calendar.SpecialDates.Select(d => d.Date.Day));
             Assert.Equal(new DateTime(previous.Year, previous.Month, 1), calendar.MinDate);
         }
 
