@@ -121,7 +121,7 @@ namespace WelroBex
                     DisplayAlert("Error", "Please Check your Internet Connection", "Ok");
                 }
             }
-            catch (Java.Lang.Exception ex)
+            catch (Exception ex)
             {
                 DisplayAlert("Error", ex.Message, "Ok");
             }
@@ -134,9 +134,9 @@ namespace WelroBex
         async void TapForgotPwd_Tapped(object sender, EventArgs e)
         {
 
-            bool result = await DisplayAlert("", "Did you forget your password ?", "No", "Yes");
+            bool result = await DisplayAlert("", "Did you forget your password ?", "Yes", "No");
             lbForgotPwd.TextColor = Color.Blue;
-            if (result == false)
+            if (result)
             {
 
                 try
@@ -198,7 +198,7 @@ namespace WelroBex
                         LoaderProgressLogin.IsVisible = false;
                     }
                 }
-                catch (Java.Lang.Exception ex)
+                catch (Exception ex)
                 {
                     await DisplayAlert("Error", ex.Message, "Ok");
                     LoaderProgressLogin.IsRunning = false;
@@ -242,9 +242,9 @@ namespace WelroBex
         }
         async void ShowExitDialog()
         {
-            var answer = await DisplayAlert("Exit", "Do you wan't to exit the App?", "No", "Yes");
+            var answer = await DisplayAlert("Exit", "Do you wan't to exit the App?", "Yes", "No");
 
-            if (answer == false)
+            if (answer)
             {
                 EmployeeConfig.IsLoggedIn = false;
                 EmployeeConfig.IsNotification = false;
@@ -447,9 +447,9 @@ namespace WelroBex
 
                                                 if (CurrentyAPKVersionIdOld == true)
                                                 {
-                                                    var answer = await DisplayAlert("New Update Available", "Do you want to Update ? ", "No", "Yes");
+                                                    var answer = await DisplayAlert("New Update Available", "Do you want to Update ? ", "Yes", "No");
                                                     Android.Util.Log.Info("TalroTra", "Displayed prompt to update ");
-                                                    if (answer == false)
+                                                    if (answer)
                                                     {
                                                         Android.Util.Log.Info("TalroTra", "selected yes to update ");
                                                         string urlStore = "http://play.google.com/store/apps/details?id=com.dordador.talrotra";
@@ -515,9 +515,13 @@ namespace WelroBex
                                                     await CreateProfImgFile();
 
 
-                                                        string Url_withsession = EmployeeConfig.ServiceUrl + "Login.asmx/EmployeeLogin?companycode=" + EmployeeConfig.CompCode + "&loginuserid=" + LoginId.Text + "&pswd=" + Password.Text + "&dbname=" +EmployeeConfig.DB;
+                                                        string Url_withsession = EmployeeConfig.ServiceUrl + "Login.asmx/EmployeeLogin";
 
-                                                        myWebviewLogin.Source = Url_withsession.Trim();
+                                                        // The web view posts the sign-in as a form, so the password stays out of URLs, logs and history.
+                                                        string fields_ = "";
+                                                        foreach (var field in new Dictionary<string, string> { { "companycode", EmployeeConfig.CompCode }, { "loginuserid", LoginId.Text }, { "pswd", Password.Text }, { "dbname", EmployeeConfig.DB } })
+                                                            fields_ += "<input type=\"hidden\" name=\"" + field.Key + "\" value=\"" + System.Net.WebUtility.HtmlEncode(field.Value) + "\" />";
+                                                        myWebviewLogin.Source = new HtmlWebViewSource { Html = "<form method=\"post\" action=\"" + Url_withsession.Trim() + "\">" + fields_ + "</form><script>document.forms[0].submit();</script>" };
 
                                                     Android.Util.Log.Info("TalroTra", "Sessions Created");
 
@@ -643,6 +647,7 @@ namespace WelroBex
 				Android.Util.Log.Info("TalroTra", "start download update" + DateTime.Now.ToString());
 				Android.Util.Log.Info("TalroTra", "file path to update : "+path);
                 var updatefiles = await clienth.GetByteArrayAsync(path);
+                clienth.Dispose();
 				Android.Util.Log.Info("TalroTra", "end download update" + DateTime.Now.ToString());
                 IFolder folder = await rootFolder.CreateFolderAsync("HRM", CreationCollisionOption.OpenIfExists);
                 IFile file = await folder.CreateFileAsync("Update.zip", CreationCollisionOption.ReplaceExisting);
@@ -676,7 +681,8 @@ namespace WelroBex
                                     IFile zipEntryFile = await subfolder.CreateFileAsync(entry.Name, CreationCollisionOption.ReplaceExisting);
                                     using (Stream outPutStream = await zipEntryFile.OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
                                     {
-                                        entry.Open().CopyTo(outPutStream);
+                                        using (Stream entryStream = entry.Open())
+                                            entryStream.CopyTo(outPutStream);
                                         outPutStream.Flush();
                                     }
                                 }
@@ -692,7 +698,8 @@ namespace WelroBex
                                     IFile zipEntryFile = await installfold.CreateFileAsync(entry.Name, CreationCollisionOption.ReplaceExisting);
                                     using (Stream outPutStream = await zipEntryFile.OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
                                     {
-                                        entry.Open().CopyTo(outPutStream);
+                                        using (Stream entryStream = entry.Open())
+                                            entryStream.CopyTo(outPutStream);
                                         outPutStream.Flush();
                                     }
                                 }
@@ -707,7 +714,7 @@ namespace WelroBex
             catch (Exception ex)
             {
                 Android.Util.Log.Info("TalroTra", "Error On Update File " + ex.Message.ToString());
-
+                throw;
             }
         }
     }

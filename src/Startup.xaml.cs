@@ -118,10 +118,9 @@ namespace WelroBex
         {
             try
             {
-                // The buttons are passed as accept "No" and cancel "Yes", so DisplayAlert returns
-                // false when the user taps "Yes".
-                bool answer = await DisplayAlert("Reset", "Do you wish to Reset Current Setting ?", "No", "Yes");
-                if (answer == false)
+                // "Yes" is the accept button, so a dialog dismissed without a choice resets nothing.
+                bool answer = await DisplayAlert("Reset", "Do you wish to Reset Current Setting ?", "Yes", "No");
+                if (answer)
                 {
                     // The fields and settings below are cleared only when the stored settings were
                     // actually deleted.
@@ -495,9 +494,9 @@ namespace WelroBex
 
         private async void ShowExitDialog()
         {
-            // As with Reset, false means the user chose "Yes".
-            bool answer = await DisplayAlert("Exit", "Do you wan't to exit the App?", "No", "Yes");
-            if (answer == false)
+            // As with Reset, only "Yes" returns true.
+            bool answer = await DisplayAlert("Exit", "Do you wan't to exit the App?", "Yes", "No");
+            if (answer)
             {
                 EmployeeConfig.IsLoggedIn = false;
                 EmployeeConfig.IsNotification = false;

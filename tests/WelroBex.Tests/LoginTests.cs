@@ -28,10 +28,28 @@ namespace WelroBex.Tests
             Assert.Equal(101, EmployeeConfig.EmpID);
             Assert.Contains("\"LoginUserID\": \"asha\"", File.ReadAllText(Path.Combine(Storage, "EmployeeConfig.json")));
 
+            // The web session is opened by a posted form, not by a URL that holds the password.
+            var login = Application.Current.NavigationProxy.ModalStack.OfType<Login>().Single();
+            string form = ((HtmlWebViewSource)Named<WebView>(login, "myWebviewLogin").Source).Html;
+            Assert.Contains("<form method=\"post\" action=\"" + EmployeeConfig.ServiceUrl + "Login.asmx/EmployeeLogin\">", form);
+            Assert.Contains("name=\"pswd\" value=\"asha@123\"", form);
+
             // The profile image is written once the bundle has made HRM/Install/Images.
             TypeLogin((Login)Start(), "asha", "asha@123");
             Until(() => Top is RootPage, "the second login");
             Assert.Equal(EmployeeConfig.ProfImg, File.ReadAllBytes(Path.Combine(Storage, "HRM/Install/Images/profimg.png")));
+
+            // A bundle that can't be installed (a file stands where its folder goes) is not
+            // recorded as installed, so the next login fetches it again.
+            login = Register();
+            string blocker = Path.Combine(Directory.CreateDirectory(Path.Combine(Storage, "HRM")).FullName, "Install");
+            File.WriteAllText(blocker, "");
+            TypeLogin(login, "asha", "asha@123");
+            Until(() => Top is RootPage, "the home page without the bundle");
+            Assert.Equal("0", VersionConfig.FileVersion_Install);
+            File.Delete(blocker);
+            TypeLogin((Login)Start(), "asha", "asha@123");
+            Until(() => Top is RootPage && VersionConfig.FileVersion_Install == "3", "the bundle at the next login");
         }
 
         [Fact]
@@ -62,7 +80,7 @@ namespace WelroBex.Tests
             Label forgot = Named<Label>(login, "lbForgotPwd");
             Named<Entry>(login, "LoginId").Text = "asha";
             forgot.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(forgot);
-            AlertShown("alert : Did you forget your password ? [No/Yes]");
+            AlertShown("alert : Did you forget your password ? [Yes/No]");
             Platform.Answer("Yes");
             AlertShown("alert : Your password has been sent to asha.rao@welro.example [Ok]");
 
@@ -71,6 +89,12 @@ namespace WelroBex.Tests
             Until(() => Platform.HasPendingAlert, "the question");
             Platform.Answer("Yes");
             AlertShown("alert Error: Login ID nobody was not found [Ok]");
+
+            EmployeeConfig.ServiceUrl = Unreachable;
+            forgot.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(forgot);
+            Until(() => Platform.HasPendingAlert, "the question");
+            Platform.Answer("Yes");
+            AlertShown(Refused);
         }
 
         [Fact]

@@ -25,6 +25,11 @@ namespace WelroBex.Tests
         public static readonly string Host;
         public static readonly List<string> Opened = new List<string>();
 
+        /// <summary>A services root where nothing listens, as when the server can't be reached.</summary>
+        public const string Unreachable = "http://127.0.0.1:1/easypay/HRM_APP/Services/";
+
+        public const string Refused = "alert Error: Connection refused (127.0.0.1:1) [Ok]";
+
         static Phone()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("welrobex-tests").FullName);

@@ -101,7 +101,13 @@ namespace WelroBex.Tests
             LogIn();
             var settings = OpenSettings((Login)Start());
             Named<Button>(settings, "btnReset").SendClicked();
-            AlertShown("alert Reset: Do you wish to Reset Current Setting ? [No/Yes]");
+            AlertShown("alert Reset: Do you wish to Reset Current Setting ? [Yes/No]");
+            Platform.Answer("");
+            Platform.Pump(200);
+            Assert.True(File.Exists(Path.Combine(Storage, "EmployeeConfig.json")), "a dismissed question resets nothing");
+
+            Named<Button>(settings, "btnReset").SendClicked();
+            Until(() => Platform.HasPendingAlert, "the question");
             Platform.Answer("Yes");
             Until(() => Named<Button>(settings, "btnReg").IsVisible, "the reset");
             Assert.True(Named<Entry>(settings, "txtHostUrl").IsEnabled);
@@ -116,7 +122,7 @@ namespace WelroBex.Tests
             Fresh();
             var startup = Start();
             Assert.True(startup.SendBackButtonPressed());
-            AlertShown("alert Exit: Do you wan't to exit the App? [No/Yes]");
+            AlertShown("alert Exit: Do you wan't to exit the App? [Yes/No]");
             Platform.Answer("No");
             Assert.Same(startup, Application.Current.MainPage);
         }
