@@ -110,10 +110,9 @@ namespace WelroBex
                 // HRM/Install.
                 string tempfile = baseURL_Base.Substring(baseURL_Base.LastIndexOf("/")).Replace("/", "");
 
-                // Blocks on the storage calls so the page is built within the constructor. If
-                // HRM/Install is missing, the exception goes to the catch below, and the page then
-                // has no content.
-                IFolder rootFolder1 = folder1.GetFolderAsync("HRM/Install").Result;
+                // Blocks on the storage calls so the page is built within the constructor. A
+                // missing HRM/Install is made empty, so the not-found page shows.
+                IFolder rootFolder1 = folder1.CreateFolderAsync("HRM/Install", CreationCollisionOption.OpenIfExists).Result;
                 ExistenceCheckResult exitCheck = rootFolder1.CheckExistsAsync(tempfile).Result;
                 eventswebview = new WebView
                 {
@@ -171,7 +170,7 @@ namespace WelroBex
                 string baseURL_Base = strProxyUrl.Replace(strProxyUrl.Substring(strProxyUrl.IndexOf("?")), "");
                 string tempfile = baseURL_Base.Substring(baseURL_Base.LastIndexOf("/")).Replace("/", "");
                 
-                IFolder rootFolder1 = folder1.GetFolderAsync("HRM/Install").Result;
+                IFolder rootFolder1 = folder1.CreateFolderAsync("HRM/Install", CreationCollisionOption.OpenIfExists).Result;
                 ExistenceCheckResult exitCheck = rootFolder1.CheckExistsAsync(tempfile).Result;
 
                 HRCornerswebview = new WebView

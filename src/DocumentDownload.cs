@@ -31,12 +31,15 @@ namespace WelroBex
 
             cp.Progress = p;
 
-            return true;
+            // The spinner turns until the list or the empty label replaces it.
+            return Content == cp.Parent;
         }
 
         public DocumentDownload()
         {
-
+            // The page is built on the main thread once the list has arrived, without blocking it.
+            Device.BeginInvokeOnMainThread(async () =>
+            {
             try
             {
 
@@ -46,11 +49,9 @@ namespace WelroBex
                 var asl5 = new Grid();
                 asl5.Children.Add(cp);
                 this.Content = asl5;
-                // Task.Run moves the request onto a pool thread, and .Result then blocks the
-                // constructor until it finishes. The page therefore shows the spinner set above
-                // only once the fetch has ended. Any DisplayAlert raised inside the service runs
-                // off the UI thread while the constructor is still waiting on it.
-                var res = Task.Run(() => DocumentDownloadService()).Result;
+                // The spinner set above shows while the request is awaited, and any DisplayAlert
+                // raised inside the service runs on the main thread.
+                var res = await DocumentDownloadService();
                 // "[]" and "" are both treated as having nothing to show. "" is what the service
                 // returns on every failure path: offline, a non-success status, or an exception.
                 // So a failed call also ends with the "You have no Documents" label, after its own
@@ -130,10 +131,11 @@ namespace WelroBex
             }
             catch (Exception ex)
             {
-                // DisplayAlert is not awaited because a constructor cannot await. The alert shows
-                // over whatever Content was last assigned, which may be just the spinner.
+                // The alert shows over whatever Content was last assigned, which may be just the
+                // spinner.
                 DisplayAlert("Error ", ex.Message.ToString(), "Ok");
             }
+            });
         }
 
         private void Search_SearchButtonPressed(object sender, EventArgs e)
@@ -404,11 +406,10 @@ namespace WelroBex
                     else
                     {
 
-                        // Button order is accept="No", cancel="Yes", so DisplayAlert returns true
-                        // for "No". The check answer == false therefore means the user chose
-                        // "Yes".
-                        bool answer = await DisplayAlert("Download", "Do you wish to Download ?", "No", "Yes");
-                        if (answer == false)
+                        // Button order is accept="Yes", cancel="No", so DisplayAlert returns true
+                        // only when the user chose "Yes".
+                        bool answer = await DisplayAlert("Download", "Do you wish to Download ?", "Yes", "No");
+                        if (answer)
                         {
                             try
                             {

@@ -30,9 +30,9 @@ namespace WelroBex
                 string fUrl = fileName.Replace(fileName.Substring(fileName.IndexOf("?")), "");
                 string fName = fUrl.Substring(fUrl.LastIndexOf("/")).Replace("/", "");
 
-                // Blocks on the async calls; any failure, including a missing HRM/Install folder,
-                // lands in the catch below.
-                IFolder folder = rootFolder1.GetFolderAsync("HRM/Install").Result;
+                // Blocks on the async calls; a missing HRM/Install folder is made empty, so the
+                // not-found page shows, and any other failure lands in the catch below.
+                IFolder folder = rootFolder1.CreateFolderAsync("HRM/Install", CreationCollisionOption.OpenIfExists).Result;
 
                 ExistenceCheckResult result = folder.CheckExistsAsync(fName).Result;
 

@@ -530,7 +530,7 @@ namespace WelroBex
 
             Content = scrollView;
 
-            Task.Run(CallCalendarApi);
+            CallCalendarApi();
         }
         public DateTime FirstDayOfMonth(DateTime dateTime)
         {
@@ -586,7 +586,7 @@ namespace WelroBex
             calendar.MinDate = new DateTime(calendar.StartDate.Year, calendar.StartDate.Month, 1);
             calendar.MaxDate = new DateTime(calendar.StartDate.Year, calendar.StartDate.Month, DateTime.DaysInMonth(calendar.StartDate.Year, calendar.StartDate.Month));
 
-            Task.Run(CallCalendarApi);
+            CallCalendarApi();
 
             ResetIndicators();
         }
@@ -600,7 +600,7 @@ namespace WelroBex
             calendar.MinDate = new DateTime(calendar.StartDate.Year, calendar.StartDate.Month, 1);
             calendar.MaxDate = new DateTime(calendar.StartDate.Year, calendar.StartDate.Month, daysInPrevMonth);
 
-            Task.Run(CallCalendarApi);
+            CallCalendarApi();
 
 
             ResetIndicators();
@@ -670,7 +670,7 @@ namespace WelroBex
                 paramDictionary.Add("StartDate", FirstDayOfMonth(calendar.StartDate).ToString("yyyy-MM-dd"));
                 paramDictionary.Add("EndDate", LastDayOfMonth(calendar.StartDate).ToString("yyyy-MM-dd"));
                 paramDictionary.Add("DaysCount", DateTime.DaysInMonth(calendar.StartDate.Year, calendar.StartDate.Month).ToString());
-                if (calendar.StartDate.Month == DateTime.Now.Month)
+                if (calendar.StartDate.Month == DateTime.Now.Month && calendar.StartDate.Year == DateTime.Now.Year)
                     paramDictionary.Add("CurrentDate", DateTime.Now.ToString("yyyy-MM-dd"));
                 else
                     paramDictionary.Add("CurrentDate", paramDictionary["StartDate"]);
@@ -682,12 +682,13 @@ namespace WelroBex
                     paramDictionary.Add("IsLeapYear", "false");
 
                 var param = Methods.CreateServiceParams(paramDictionary);
-                var URL = EmployeeConfig.ServiceUrl + $"Dashboard.asmx/GetMyCalenderData?calnInfo={param}";
+                // The parameters, the password among them, are posted in the body and not put in the URL.
+                var URL = EmployeeConfig.ServiceUrl + "Dashboard.asmx/GetMyCalenderData";
                 if (CrossConnectivity.Current.IsConnected)
                 {
                     using (var client = new HttpClient())
                     {
-                        using (var response = await client.GetAsync(URL))
+                        using (var response = await client.PostAsync(URL, new StringContent("calnInfo=" + param, Encoding.UTF8, "application/x-www-form-urlencoded")))
                         {
                             using (HttpContent content = response.Content)
                             {
@@ -704,6 +705,9 @@ namespace WelroBex
                                         await DisplayAlert("Error", err.Message, "Ok");
 
                                     }
+                                    // Nothing to show, or the calendar has moved to another month meanwhile.
+                                    if (results == null || paramDictionary["StartDate"] != FirstDayOfMonth(calendar.StartDate).ToString("yyyy-MM-dd"))
+                                        return;
                                     if (results.IsSuccess)
                                     {
                                         UpdateCalendar(results);
@@ -723,6 +727,10 @@ namespace WelroBex
             catch (Exception e)
             {
                 await DisplayAlert("Error", e.Message, "Ok");
+            }
+            finally
+            {
+                overlay.IsVisible = false;
             }
         }
 

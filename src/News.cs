@@ -24,9 +24,9 @@ namespace WelroBex
 				// string always contains "?" because it is built just above.
 				string sourceurl = url.Replace ((url.Substring (url.IndexOf ("?"))), String.Empty);
 				string name = sourceurl.Substring (sourceurl.LastIndexOf ("/")).Replace ("/", "");
-				// Blocks on the async storage calls with .Result; any failure here lands in the
-				// catch below.
-				var folder = localfolder.GetFolderAsync ("HRM/Install").Result;
+				// Blocks on the async storage calls with .Result; a missing HRM/Install is made
+				// empty, so the not-found page shows, and any failure here lands in the catch below.
+				var folder = localfolder.CreateFolderAsync ("HRM/Install", CreationCollisionOption.OpenIfExists).Result;
 				var file = folder.CheckExistsAsync (name).Result;
 				newswebview = new WebView()
 				{ 

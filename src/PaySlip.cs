@@ -26,13 +26,14 @@ namespace WelroBex
             // The local storage path is the root for the bundled HTML page opened on download.
             rootFolder = FileSystem.Current.LocalStorage.Path.ToString();
 
+            // The page is built on the main thread once the payslip list has arrived, without
+            // blocking it, so the alerts that GetPaySlipData awaits can show.
+            Device.BeginInvokeOnMainThread(async () =>
+            {
             try
             {
                 Title = "Pay Slip";
-                // The constructor blocks until the payslip list arrives. Task.Run runs
-                // GetPaySlipData on a pool thread, so its awaits resume there and not on the
-                // thread waiting on .Result.
-                var result = Task.Run(GetPaySlipData).Result;
+                var result = await GetPaySlipData();
                 groupedlist = new List<PayslipEntity>();
 
                 // GetPaySlipData returns "" when the device is offline, the status is not a
@@ -86,11 +87,10 @@ namespace WelroBex
             }
             catch (Exception ex)
             {
-                // The alert is not awaited inside the constructor, so Content may stay unset when
-                // the fetch or parse fails.
+                // Content may stay unset when the parse fails.
                 DisplayAlert("Error ", ex.Message.ToString(), "Ok");
             }
-
+            });
         }
 
         void Search_TextChanged(object sender, TextChangedEventArgs e)
@@ -515,11 +515,10 @@ namespace WelroBex
 
                 if (item != null)
                 {
-                    // The accept button is labelled "No" and the cancel button "Yes", so
-                    // DisplayAlert returns false when the user taps "Yes". This false branch is
-                    // the one that starts the download.
-                    var answer = await DisplayAlert("Download", "Do you wish to Download ?", "No", "Yes");
-                    if (answer == false)
+                    // "Yes" is the accept button, so only it starts the download; a dismissed
+                    // dialog does not.
+                    var answer = await DisplayAlert("Download", "Do you wish to Download ?", "Yes", "No");
+                    if (answer)
                     {
                         try
                         {
@@ -528,7 +527,9 @@ namespace WelroBex
                             var payslip_url = "file://" + rootFolder + "/HRM/Install/Payslip.html?PURL=" + EmployeeConfig.ServiceUrl  + "&SMonthVal=" + item.MonthVal + "&SMonthValName=" + item.MonthValName + "&DisplayPaymentID=" + item.DisplayHeadID + "&SalaryPaymentID=" + item.SalaryPaymentID;
 
                             // A new web view is created per tap, so each callback captures its own
-                            // p.
+                            // p; the previous tap's view leaves the page.
+                            if (wvPaySlip != null)
+                                sl.Children.Remove(wvPaySlip);
                             wvPaySlip = new HybridWebView();
                             PayslipEntity p = new PayslipEntity();
                             p.MonthVal = item.MonthVal;
@@ -539,8 +540,7 @@ namespace WelroBex
                             // reads only MonthValName from it.
                             wvPaySlip.RegisterAction((data) => DownloadPdf(data, p));
                             // The web view is hidden but added to the page so it loads the local
-                            // page, which calls back into DownloadPdf. Each confirmed tap adds
-                            // another view to sl.
+                            // page, which calls back into DownloadPdf.
                             sl.Children.Add(wvPaySlip);
                         }
                         catch (Java.Lang.Exception ex) { await DisplayAlert("Error", ex.Message, "Ok"); }

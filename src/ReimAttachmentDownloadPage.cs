@@ -44,11 +44,10 @@ namespace WelroBex
 
         public async void CallNativeFunToDownloadReimAttachment(string _DocID)
         {
-            // The "No" text sits on the accept button and "Yes" on the cancel button, so
-            // DisplayAlert returns false when the user taps "Yes". Download therefore runs only
-            // when answer is false.
-            var answer = await DisplayAlert("Download", "Do you wish to Download ?", "No", "Yes");
-            if (answer == false)
+            // The "Yes" text sits on the accept button, so DisplayAlert returns true only when
+            // the user taps "Yes", and only then does the download run.
+            var answer = await DisplayAlert("Download", "Do you wish to Download ?", "Yes", "No");
+            if (answer)
             {
                 try
                 {
@@ -110,9 +109,9 @@ namespace WelroBex
                         await DisplayAlert("Error", "Please Check your Internet Connection", "Ok");
                     }
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
-
+                    await DisplayAlert("Error", ex.Message, "Ok");
                 }
             }
         }

@@ -88,10 +88,10 @@ namespace WelroBex
 
         public async void CallNativeFun(String _DocID)
         {
-            // DisplayAlert returns true for the accept button, here "No", so the download runs
-            // only when the result is false, that is when the user taps "Yes".
-            var answer = await DisplayAlert("Download", "Do you wish to Download ?", "No", "Yes");
-            if (!answer)
+            // DisplayAlert returns true for the accept button, here "Yes", so the download runs
+            // only when the user taps "Yes".
+            var answer = await DisplayAlert("Download", "Do you wish to Download ?", "Yes", "No");
+            if (answer)
             {
 
                 try
@@ -166,7 +166,7 @@ namespace WelroBex
                         await DisplayAlert("Error", "Please Check your Internet Connection", "Ok");
                     }
                 }
-                catch (Java.Lang.Exception ex)
+                catch (Exception ex)
                 {
                     await DisplayAlert("Error", ex.Message, "Ok");
 

@@ -55,8 +55,11 @@ namespace AndroidHost
             MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, args) => OnAlert(args));
         }
 
+        /// <summary>As on Android, only the main thread can show a dialog; other threads get an exception.</summary>
         static void OnAlert(AlertArguments args)
         {
+            if (!OnMainThread)
+                throw new InvalidOperationException("An alert can only be shown on the main thread: " + args.Message);
             string line = "alert " + args.Title + ": " + args.Message + " [" + string.Join("/", new[] { args.Accept, args.Cancel }.Where(b => b != null)) + "]";
             lock (pending)
             {

@@ -1,6 +1,6 @@
-// Stand-in for the company's HR web services (ASMX methods answering GET requests with JSON),
-// which can't be had here. Every reply is worked out from Data/data.json, the files beside it
-// and the request. Start: dotnet run --project stubs/HrmServer -- PORT (5080 when not given).
+// Stand-in for the company's HR web services (ASMX methods answering GET requests and form
+// posts with JSON), which can't be had here. Every reply is worked out from Data/data.json, the
+// files beside it and the request. Start: dotnet run --project stubs/HrmServer -- PORT (5080 when not given).
 using System.Globalization;
 using System.IO.Compression;
 using System.Net;
@@ -90,7 +90,8 @@ namespace HrmServer
 
         static string Call(string method, HttpListenerRequest request)
         {
-            JsonNode Param(string name) => JsonNode.Parse(request.QueryString[name] ?? "{}");
+            var form = request.HttpMethod == "POST" ? System.Web.HttpUtility.ParseQueryString(new StreamReader(request.InputStream).ReadToEnd()) : request.QueryString;
+            JsonNode Param(string name) => JsonNode.Parse(form[name] ?? "{}");
             switch (method.ToLowerInvariant())
             {
                 case "login.asmx/startup": return StartUp(Param("regData"));

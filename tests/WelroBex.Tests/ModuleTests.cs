@@ -20,7 +20,9 @@ namespace WelroBex.Tests
         [Fact]
         public void PaySlipsListSearchAndDownload()
         {
-            var page = (PaySlip)Open(LogIn(), "Pay Slips");
+            RootPage root = LogIn();
+            var page = (PaySlip)Open(root, "Pay Slips");
+            Until(() => page.lstviewPayslip != null, "the pay slips");
             var rows = Rows<PaySlip.PayslipEntity>(page.lstviewPayslip).ToList();
             Assert.Equal(new[] { "September-2026", "October-2026", "November-2026" }, rows.Select(r => r.MonthValName));
             Assert.Equal("67100", rows[2].NetPay);
@@ -40,12 +42,20 @@ namespace WelroBex.Tests
             string reply = new HttpClient().GetStringAsync(EmployeeConfig.ServiceUrl + "PaySlip.asmx/DownloadPaySlip?payData={%22SalaryPaymentID%22:%2270003%22}").Result;
             page.wvPaySlip.InvokeAction(reply);
             Assert.StartsWith("%PDF", File.ReadAllText(Downloaded("asha_November-2026.pdf")));
+
+            // The failed fetch's alert shows on the main thread, which the fetch doesn't block.
+            EmployeeConfig.ServiceUrl = Unreachable;
+            var offline = (PaySlip)Open(root, "Pay Slips");
+            AlertShown(Refused);
+            Until(() => offline.Content is StackLayout list && ((Label)list.Children.Single()).Text == "You have no Pay Slips", "the empty label");
         }
 
         [Fact]
         public void DocumentsListAndSearch()
         {
-            var page = (DocumentDownload)Open(LogIn(), "Documents");
+            RootPage root = LogIn();
+            var page = (DocumentDownload)Open(root, "Documents");
+            Until(() => page.lstviewDownloadTopics != null, "the documents");
             var groups = Rows<GroupedDocument>(page.lstviewDownloadTopics).ToList();
             Assert.Equal(new[] { "Policies", "Links", "My Documents" }, groups.Select(g => g.DocGroupName));
             Assert.Equal(new[] { "Leave Policy", "Holiday List 2026" }, groups[0].Select(d => d.DocItemName));
@@ -60,12 +70,20 @@ namespace WelroBex.Tests
             Assert.Empty(Rows<GroupedDocument>(page.lstviewDownloadTopics));
             page.Search.OnSearchButtonPressed();
             Assert.Equal(new[] { "Policies" }, Rows<GroupedDocument>(page.lstviewDownloadTopics).Select(g => g.DocGroupName));
+
+            // The spinner turns while the list is fetched, and a failed fetch's alert shows.
+            EmployeeConfig.ServiceUrl = Unreachable;
+            var offline = (DocumentDownload)Open(root, "Documents");
+            Assert.Same(offline.cp.Parent, offline.Content);
+            AlertShown(Refused);
+            Until(() => offline.Content is StackLayout list && ((Label)list.Children.Single()).Text == "You have no Documents", "the empty label");
         }
 
         [Fact]
         public void DocumentsOpenLinksAndXmlAndDownloadFiles()
         {
             var page = (DocumentDownload)Open(LogIn(), "Documents");
+            Until(() => page.lstviewDownloadTopics != null, "the documents");
             page.lstviewDownloadTopics.NotifyRowTapped(1, 0, null);
             Until(() => Opened.Contains("open https://handbook.welro.example/"), "the link");
 
@@ -73,7 +91,7 @@ namespace WelroBex.Tests
             Until(() => Opened.Contains("open " + EmployeeConfig.ServiceUrl.Replace("HRM_APP/Services/", "View/temp/") + "0_Holiday_List_2026.xml"), "the XML document");
 
             page.lstviewDownloadTopics.NotifyRowTapped(2, 0, null);
-            AlertShown("alert Download: Do you wish to Download ? [No/Yes]");
+            AlertShown("alert Download: Do you wish to Download ? [Yes/No]");
             Platform.Answer("Yes");
             Until(() => File.Exists(Downloaded("Form16_101.pdf")), "the download");
             Assert.Contains("Asha Rao", File.ReadAllText(Downloaded("Form16_101.pdf")));
@@ -112,6 +130,17 @@ namespace WelroBex.Tests
             Until(() => calendar.SpecialDates.Any(d => d.Date.Month == previous.Month), "the previous month");
             Assert.Equal(Enumerable.Range(1, DateTime.DaysInMonth(previous.Year, previous.Month)), calendar.SpecialDates.Select(d => d.Date.Day));
             Assert.Equal(new DateTime(previous.Year, previous.Month, 1), calendar.MinDate);
+
+            // A failed fetch shows its alert and then uncovers the calendar.
+            EmployeeConfig.ServiceUrl = Unreachable;
+            ((Button)((Grid)calendar.Content).Children.First(v => v is Button b && b.Text == ">")).SendClicked();
+            AlertShown(Refused);
+            Until(() => !Field<ContentView>(page, "overlay").IsVisible, "the calendar uncovered");
+
+            // A password with a '#' reaches the server whole.
+            page = (MyCalenderPage)Open(LogIn("vikram", "vik#2026", 1), "My Calendar");
+            calendar = Field<Calendar>(page, "calendar");
+            Until(() => calendar.SpecialDates.Select(d => d.Date.Day).SequenceEqual(Enumerable.Range(1, today.Day)), "vikram's month");
         }
 
         [Fact]
@@ -125,6 +154,10 @@ namespace WelroBex.Tests
             File.Delete(Path.Combine(Storage, "HRM/Install/testXML.html"));
             var corner = (ManagementCorner)new NewsAnnouncements().Children[3];
             Assert.Equal("file:///android_asset/FileNotFound.html", ((UrlWebViewSource)corner.MgmtCornerswebview.Source).Url);
+
+            Directory.Delete(Path.Combine(Storage, "HRM/Install"), true);
+            corner = new ManagementCorner();
+            Assert.Equal("file:///android_asset/FileNotFound.html", ((UrlWebViewSource)corner.MgmtCornerswebview.Source).Url);
         }
 
         [Fact]
@@ -132,7 +165,7 @@ namespace WelroBex.Tests
         {
             var page = (ReimAttachmentDownloadPage)Open(LogIn(), "Reimbursement");
             page.wvHybridWebview.InvokeAction("301");
-            AlertShown("alert Download: Do you wish to Download ? [No/Yes]");
+            AlertShown("alert Download: Do you wish to Download ? [Yes/No]");
             Platform.Answer("Yes");
             Until(() => File.Exists(Downloaded("101_Travel_Receipt.pdf")), "the attachment");
         }
@@ -141,10 +174,10 @@ namespace WelroBex.Tests
         public void EmptyListsSayThereIsNothing()
         {
             RootPage root = LogIn("vikram", "vik#2026", 1);
-            var slips = (StackLayout)((ContentPage)Open(root, "Pay Slips")).Content;
-            Assert.Equal("You have no Pay Slips", ((Label)slips.Children.Single()).Text);
-            var documents = (StackLayout)((ContentPage)Open(root, "Documents")).Content;
-            Assert.Equal("You have no Documents", ((Label)documents.Children.Single()).Text);
+            var slips = (ContentPage)Open(root, "Pay Slips");
+            Until(() => slips.Content is StackLayout list && ((Label)list.Children.Single()).Text == "You have no Pay Slips", "no pay slips");
+            var documents = (ContentPage)Open(root, "Documents");
+            Until(() => documents.Content is StackLayout list && ((Label)list.Children.Single()).Text == "You have no Documents", "no documents");
         }
     }
 }
