@@ -17,6 +17,12 @@ namespace WelroBex.Tests
     {
         static string Downloaded(string name) => Path.Combine(Storage, "Download", name);
 
+        /// <summary>Waits until the page shows only a label with this text.</summary>
+        static void ShowsOnly(ContentPage page, string text)
+        {
+            Until(() => page.Content is StackLayout list && ((Label)list.Children.Single()).Text == text, text);
+        }
+
         [Fact]
         public void PaySlipsListSearchAndDownload()
         {
@@ -47,7 +53,7 @@ namespace WelroBex.Tests
             EmployeeConfig.ServiceUrl = Unreachable;
             var offline = (PaySlip)Open(root, "Pay Slips");
             AlertShown(Refused);
-            Until(() => offline.Content is StackLayout list && ((Label)list.Children.Single()).Text == "You have no Pay Slips", "the empty label");
+            ShowsOnly(offline, "You have no Pay Slips");
         }
 
         [Fact]
@@ -76,7 +82,7 @@ namespace WelroBex.Tests
             var offline = (DocumentDownload)Open(root, "Documents");
             Assert.Same(offline.cp.Parent, offline.Content);
             AlertShown(Refused);
-            Until(() => offline.Content is StackLayout list && ((Label)list.Children.Single()).Text == "You have no Documents", "the empty label");
+            ShowsOnly(offline, "You have no Documents");
         }
 
         [Fact]
@@ -175,9 +181,9 @@ namespace WelroBex.Tests
         {
             RootPage root = LogIn("vikram", "vik#2026", 1);
             var slips = (ContentPage)Open(root, "Pay Slips");
-            Until(() => slips.Content is StackLayout list && ((Label)list.Children.Single()).Text == "You have no Pay Slips", "no pay slips");
+            ShowsOnly(slips, "You have no Pay Slips");
             var documents = (ContentPage)Open(root, "Documents");
-            Until(() => documents.Content is StackLayout list && ((Label)list.Children.Single()).Text == "You have no Documents", "no documents");
+            ShowsOnly(documents, "You have no Documents");
         }
     }
 }
