@@ -98,13 +98,13 @@ namespace WelroBex
 
         public Events()
         {
-            rootFolder = FileSystem.Current.LocalStorage.Path.ToString();
+            rootFolder = FileSystem.Current.LocalStorage.Path;
             try
             {
                 Title = "Events";
                 IFolder folder1 = FileSystem.Current.LocalStorage;
 
-                string strProxyUrl = "file://" + rootFolder + "/HRM/Install/testXML.html?PURL=" + EmployeeConfig.ServiceUrl + "&Mode=Events&CompanyID=" + EmployeeConfig.CompId.ToString() + "&EmployeeID=" + EmployeeConfig.EmpID.ToString();
+                string strProxyUrl = "file://" + rootFolder + "/HRM/Install/testXML.html?PURL=" + EmployeeConfig.ServiceUrl + "&Mode=Events&CompanyID=" + EmployeeConfig.CompId + "&EmployeeID=" + EmployeeConfig.EmpID;
                 string baseURL_Base = strProxyUrl.Replace(strProxyUrl.Substring(strProxyUrl.IndexOf("?")), "");
                 // Keeps the last path segment, "testXML.html", which is the name checked inside
                 // HRM/Install.
@@ -141,7 +141,7 @@ namespace WelroBex
             {
                 // Not awaited, because a constructor cannot await. The alert is shown over the
                 // page in place of its content.
-                DisplayAlert("Error ", ex.Message.ToString(), "Ok");
+                DisplayAlert("Error ", ex.Message, "Ok");
             }
         }
     }
@@ -158,7 +158,7 @@ namespace WelroBex
 
         public HRCorner()
         {
-            rootFolder = FileSystem.Current.LocalStorage.Path.ToString();
+            rootFolder = FileSystem.Current.LocalStorage.Path;
             try
             {
                 Title = "HR Corner";
@@ -166,7 +166,7 @@ namespace WelroBex
 
                 // Same layout as the Events page, with Mode set to HRCorner. The same
                 // query-stripping and file check follow.
-                string strProxyUrl = "file://" + rootFolder + "/HRM/Install/testXML.html?PURL=" + EmployeeConfig.ServiceUrl + "&Mode=HRCorner&CompanyID=" + EmployeeConfig.CompId.ToString() + "&EmployeeID=" + EmployeeConfig.EmpID.ToString();
+                string strProxyUrl = "file://" + rootFolder + "/HRM/Install/testXML.html?PURL=" + EmployeeConfig.ServiceUrl + "&Mode=HRCorner&CompanyID=" + EmployeeConfig.CompId + "&EmployeeID=" + EmployeeConfig.EmpID;
                 string baseURL_Base = strProxyUrl.Replace(strProxyUrl.Substring(strProxyUrl.IndexOf("?")), "");
                 string tempfile = baseURL_Base.Substring(baseURL_Base.LastIndexOf("/")).Replace("/", "");
                 
@@ -195,7 +195,7 @@ namespace WelroBex
             }
             catch (Exception ex)
             {
-                DisplayAlert("Error ", ex.Message.ToString(), "Ok");
+                DisplayAlert("Error ", ex.Message, "Ok");
             }
         }
     }

@@ -75,25 +75,25 @@ namespace WelroBex
                         // and reads the children as rows.
                         var newDocList = new GroupedDocument()
                         {
-                            DocGroupName = (DownloadListArray[i]["DocGroupName"].ToString().Trim('"')).ToString(),
-                            DocList = (DownloadListArray[i]["DocList"].ToString().Trim('"')).ToString()
+                            DocGroupName = DownloadListArray[i]["DocGroupName"].ToString().Trim('"'),
+                            DocList = DownloadListArray[i]["DocList"].ToString().Trim('"')
                         };
                         // DocList arrives as a string holding JSON and not as a nested array, so
                         // it is parsed a second time here. Trim('"') strips the surrounding quotes
                         // before parsing.
-                        SearchArray = JArray.Parse(DownloadListArray[i]["DocList"].ToString().Trim('"').ToString());
+                        SearchArray = JArray.Parse(DownloadListArray[i]["DocList"].ToString().Trim('"'));
 
                         for (int j = 0; j < SearchArray.Count; j++)
                         {
                             newDocList.Add(new Document()
                             {
-                                DocItemID = (SearchArray[j]["DocItemID"].ToString().Trim('"')).ToString(),
-                                DocItemName = (SearchArray[j]["DocItemName"].ToString().Trim('"')).ToString(),
-                                LinkURL =(SearchArray[j]["LinkURL"].ToString().Trim('"')).ToString(),
-                                IsLink = Convert.ToBoolean((SearchArray[j]["IsLink"].ToString().Trim('"')).ToString()),
-                                ActualFileName = (SearchArray[j]["ActualFileName"].ToString().Trim('"')).ToString(),
-                                IconSource = (SearchArray[j]["IconSource"].ToString().Trim('"')).ToString(),
-                                IsPersonal = Convert.ToBoolean((SearchArray[j]["IsPersonal"].ToString().Trim('"')).ToString()),
+                                DocItemID = SearchArray[j]["DocItemID"].ToString().Trim('"'),
+                                DocItemName = SearchArray[j]["DocItemName"].ToString().Trim('"'),
+                                LinkURL = SearchArray[j]["LinkURL"].ToString().Trim('"'),
+                                IsLink = Convert.ToBoolean(SearchArray[j]["IsLink"].ToString().Trim('"')),
+                                ActualFileName = SearchArray[j]["ActualFileName"].ToString().Trim('"'),
+                                IconSource = SearchArray[j]["IconSource"].ToString().Trim('"'),
+                                IsPersonal = Convert.ToBoolean(SearchArray[j]["IsPersonal"].ToString().Trim('"')),
                                 Description = SearchArray[j].Value<string>("Description") ?? ""
                             });
                         }
@@ -133,7 +133,7 @@ namespace WelroBex
             {
                 // The alert shows over whatever Content was last assigned, which may be just the
                 // spinner.
-                DisplayAlert("Error ", ex.Message.ToString(), "Ok");
+                DisplayAlert("Error ", ex.Message, "Ok");
             }
             });
         }
@@ -181,7 +181,7 @@ namespace WelroBex
                 // The parameter is a JSON object sent in the query string with quotes
                 // percent-encoded as %22. The values are concatenated without escaping, so a quote
                 // or & in CompId, EmpID or DB changes the request.
-                string _service_param = ("{%22CompanyID%22:%22" + EmployeeConfig.CompId + "%22,%22EmployeeID%22:%22" + EmployeeConfig.EmpID + "%22,%22DBName%22:%22" + EmployeeConfig.DB + "%22}");
+                string _service_param = "{%22CompanyID%22:%22" + EmployeeConfig.CompId + "%22,%22EmployeeID%22:%22" + EmployeeConfig.EmpID + "%22,%22DBName%22:%22" + EmployeeConfig.DB + "%22}";
 
                 string Url_ = EmployeeConfig.ServiceUrl + "Dashboard.asmx/GetDocumentList?docInfo=" + _service_param;
 
@@ -330,7 +330,7 @@ namespace WelroBex
                     {
                         try
                         {
-                            string UrlDownload = EmployeeConfig.ServiceUrl + "Dashboard.asmx/DownloadDocument?docInfo={%22IsPersonal%22:%22" +DocDetails.IsPersonal.ToString() + "%22,%22FileID%22:%22" + DocDetails.DocItemID + "%22,%22DBName%22:%22" + EmployeeConfig.DB + "%22}";
+                            string UrlDownload = EmployeeConfig.ServiceUrl + "Dashboard.asmx/DownloadDocument?docInfo={%22IsPersonal%22:%22" +DocDetails.IsPersonal + "%22,%22FileID%22:%22" + DocDetails.DocItemID + "%22,%22DBName%22:%22" + EmployeeConfig.DB + "%22}";
                             if (CrossConnectivity.Current.IsConnected)
                             {
                                 // Api Calling...
@@ -413,7 +413,7 @@ namespace WelroBex
                         {
                             try
                             {
-                                string UrlDownload = EmployeeConfig.ServiceUrl + "Dashboard.asmx/DownloadDocument?docInfo={%22IsPersonal%22:%22" +DocDetails.IsPersonal.ToString() + "%22,%22FileID%22:%22" + DocDetails.DocItemID + "%22,%22DBName%22:%22" + EmployeeConfig.DB + "%22}";
+                                string UrlDownload = EmployeeConfig.ServiceUrl + "Dashboard.asmx/DownloadDocument?docInfo={%22IsPersonal%22:%22" +DocDetails.IsPersonal + "%22,%22FileID%22:%22" + DocDetails.DocItemID + "%22,%22DBName%22:%22" + EmployeeConfig.DB + "%22}";
                                 if (CrossConnectivity.Current.IsConnected)
                                 {
                                     // Api Calling...
@@ -507,7 +507,7 @@ namespace WelroBex
             catch (Exception ex)
             {
 
-                await DisplayAlert("Error", ex.Message.ToString(), "Ok");
+                await DisplayAlert("Error", ex.Message, "Ok");
             }
         }
 

@@ -21,7 +21,7 @@ namespace WelroBex
          bool _canClose;
 
         bool UnzipDownloadcomplete = false;
-        string rootFolder = FileSystem.Current.LocalStorage.Path.ToString();
+        string rootFolder = FileSystem.Current.LocalStorage.Path;
 
         public Login()
         {
@@ -339,7 +339,7 @@ namespace WelroBex
             }
             catch (Exception ex)
             {
-                Android.Util.Log.Info("TalroTra", "Creating actual image Creation error " + ex.Message.ToString());
+                Android.Util.Log.Info("TalroTra", "Creating actual image Creation error " + ex.Message);
 
             }
         }
@@ -713,7 +713,7 @@ namespace WelroBex
             }
             catch (Exception ex)
             {
-                Android.Util.Log.Info("TalroTra", "Error On Update File " + ex.Message.ToString());
+                Android.Util.Log.Info("TalroTra", "Error On Update File " + ex.Message);
                 throw;
             }
         }

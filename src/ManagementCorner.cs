@@ -16,7 +16,7 @@ namespace WelroBex
         string rootFolder;
         public ManagementCorner()
 		{
-            rootFolder = FileSystem.Current.LocalStorage.Path.ToString();
+            rootFolder = FileSystem.Current.LocalStorage.Path;
             try
 			{
                 Title = "Management Corner";
@@ -58,7 +58,7 @@ namespace WelroBex
 			catch (Exception ex)
 			{
 				// The alert is not awaited, so the constructor returns with no content set.
-				DisplayAlert("Error ",ex.Message.ToString(),"Ok");
+				DisplayAlert("Error ",ex.Message,"Ok");
 			}
 		}
 

@@ -33,7 +33,7 @@ namespace WelroBex
     /// </summary>
     public class MenuListData : List<MenuItem>
     {
-        string rootFolder = FileSystem.Current.LocalStorage.Path.ToString();
+        string rootFolder = FileSystem.Current.LocalStorage.Path;
         JArray Menus;
         public MenuListData(JArray menus)
         {

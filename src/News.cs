@@ -22,7 +22,7 @@ namespace WelroBex
 					"&Mode=News&CompanyID=" + EmployeeConfig.CompId + "&EmployeeID=" + EmployeeConfig.EmpID;
 				// Strips everything from the first "?" on to get the bare file path; the query
 				// string always contains "?" because it is built just above.
-				string sourceurl = url.Replace ((url.Substring (url.IndexOf ("?"))), String.Empty);
+				string sourceurl = url.Replace (url.Substring (url.IndexOf ("?")), String.Empty);
 				string name = sourceurl.Substring (sourceurl.LastIndexOf ("/")).Replace ("/", "");
 				// Blocks on the async storage calls with .Result; a missing HRM/Install is made
 				// empty, so the not-found page shows, and any failure here lands in the catch below.
@@ -50,7 +50,7 @@ namespace WelroBex
 			}
 			catch (Exception e) {
 				// An exception leaves Content unset, so the tab stays blank behind the alert.
-				DisplayAlert ("Error ", e.Message.ToString(), "Ok");
+				DisplayAlert ("Error ", e.Message, "Ok");
 			}
 		}
 

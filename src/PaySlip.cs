@@ -24,7 +24,7 @@ namespace WelroBex
         public PaySlip()
 		{
             // The local storage path is the root for the bundled HTML page opened on download.
-            rootFolder = FileSystem.Current.LocalStorage.Path.ToString();
+            rootFolder = FileSystem.Current.LocalStorage.Path;
 
             // The page is built on the main thread once the payslip list has arrived, without
             // blocking it, so the alerts that GetPaySlipData awaits can show.
@@ -56,15 +56,15 @@ namespace WelroBex
                     {
                         groupedlist.Add(new PayslipEntity
                         {
-                            PaySlipsID = PayslipListArray[i]["PaySlipsID"].ToString().Trim('"').ToString(),
-                            MonthVal = PayslipListArray[i]["MonthVal"].ToString().Trim('"').ToString(),
-                            MonthValName = PayslipListArray[i]["MonthValName"].ToString().Trim('"').ToString(),
-                            PayDays = PayslipListArray[i]["PayDays"].ToString().Trim('"').ToString(),
-                            Gross = PayslipListArray[i]["Gross"].ToString().Trim('"').ToString(),
-                            Deduction = PayslipListArray[i]["Deduction"].ToString().Trim('"').ToString(),
-                            NetPay = PayslipListArray[i]["NetPay"].ToString().Trim('"').ToString(),
-                            DisplayHeadID = PayslipListArray[i]["DisplayHeadID"].ToString().Trim('"').ToString(),
-                            SalaryPaymentID = PayslipListArray[i]["SalaryPaymentID"].ToString().Trim('"').ToString(),
+                            PaySlipsID = PayslipListArray[i]["PaySlipsID"].ToString().Trim('"'),
+                            MonthVal = PayslipListArray[i]["MonthVal"].ToString().Trim('"'),
+                            MonthValName = PayslipListArray[i]["MonthValName"].ToString().Trim('"'),
+                            PayDays = PayslipListArray[i]["PayDays"].ToString().Trim('"'),
+                            Gross = PayslipListArray[i]["Gross"].ToString().Trim('"'),
+                            Deduction = PayslipListArray[i]["Deduction"].ToString().Trim('"'),
+                            NetPay = PayslipListArray[i]["NetPay"].ToString().Trim('"'),
+                            DisplayHeadID = PayslipListArray[i]["DisplayHeadID"].ToString().Trim('"'),
+                            SalaryPaymentID = PayslipListArray[i]["SalaryPaymentID"].ToString().Trim('"'),
                         });
                     }
 
@@ -88,7 +88,7 @@ namespace WelroBex
             catch (Exception ex)
             {
                 // Content may stay unset when the parse fails.
-                DisplayAlert("Error ", ex.Message.ToString(), "Ok");
+                DisplayAlert("Error ", ex.Message, "Ok");
             }
             });
         }
@@ -375,7 +375,7 @@ namespace WelroBex
                         // "true" sent by the service would not match this check.
                         if (_IsSuccess == "True")
                         {
-                            string downloadpath_ = (jsonObj.GetValue("DownloadPath")).ToString();
+                            string downloadpath_ = jsonObj.GetValue("DownloadPath").ToString();
                             // The file is fetched from a sibling folder of the service root. For
                             // example, ".../HRM_APP/Services/" becomes ".../View/temp/", and the
                             // server-supplied DownloadPath is then appended.
@@ -389,23 +389,23 @@ namespace WelroBex
                         {
                             // On failure the service puts its message in DownloadPath, so that
                             // field is shown to the user as the error text.
-                            await DisplayAlert("Error", (jsonObj.GetValue("DownloadPath")).ToString(), "Ok");
+                            await DisplayAlert("Error", jsonObj.GetValue("DownloadPath").ToString(), "Ok");
                         }
                     }
                     else
                     {
-                        await DisplayAlert("Error", ("Invalid Response"), "Ok");
+                        await DisplayAlert("Error", "Invalid Response", "Ok");
 
                     }
                 }
                 else
                 {
-                    await DisplayAlert("Error", ("Please Check your Internet Connection"), "Ok");
+                    await DisplayAlert("Error", "Please Check your Internet Connection", "Ok");
                 }
             }
             catch (Exception ex)
             {
-                await DisplayAlert("Error", ex.Message.ToString(), "Ok");
+                await DisplayAlert("Error", ex.Message, "Ok");
             }
         }
 
@@ -430,7 +430,7 @@ namespace WelroBex
 
                         if (_IsSuccess == "True")
                         {
-                            string downloadpath_ = (jsonObj.GetValue("DownloadPath")).ToString();
+                            string downloadpath_ = jsonObj.GetValue("DownloadPath").ToString();
                             // The local file name is built from the user and the month name. For
                             // example, LoginUserID "42" and MonthValName "Mar" give "42_Mar.pdf".
                             string filename_ = EmployeeConfig.LoginUserID + "_" + p.MonthValName + ".pdf";
@@ -441,23 +441,23 @@ namespace WelroBex
                         }
                         else
                         {
-                            await DisplayAlert("Error", (jsonObj.GetValue("DownloadPath")).ToString(), "Ok");
+                            await DisplayAlert("Error", jsonObj.GetValue("DownloadPath").ToString(), "Ok");
                         }
                     }
                     else
                     {
-                        await DisplayAlert("Error", ("Invalid Response"), "Ok");
+                        await DisplayAlert("Error", "Invalid Response", "Ok");
 
                     }
                 }
                 else
                 {
-                    await DisplayAlert("Error", ("Please Check your Internet Connection"), "Ok");
+                    await DisplayAlert("Error", "Please Check your Internet Connection", "Ok");
                 }
             }
             catch (Exception ex)
             {
-                await DisplayAlert("Error", ex.Message.ToString(), "Ok");
+                await DisplayAlert("Error", ex.Message, "Ok");
             }
         }
         #region "For Deleting Tmp File"
@@ -483,7 +483,7 @@ namespace WelroBex
                         {
                             using (HttpContent content = response.Content)
                             {
-                                if ((response.IsSuccessStatusCode))
+                                if (response.IsSuccessStatusCode)
                                 {
                                     string result2 = await content.ReadAsStringAsync();
                                 }
@@ -494,7 +494,7 @@ namespace WelroBex
                 }
                 else
                 {
-                    await DisplayAlert("Error", ("Please Check your Internet Connection"), "Ok");
+                    await DisplayAlert("Error", "Please Check your Internet Connection", "Ok");
                 }
             }
 
@@ -549,7 +549,7 @@ namespace WelroBex
             }
             catch (Exception ex)
             {
-                await DisplayAlert("Error", ex.Message.ToString(), "Ok");
+                await DisplayAlert("Error", ex.Message, "Ok");
             }
 
 
@@ -574,7 +574,7 @@ namespace WelroBex
                         {
                             using (HttpContent content = response.Content)
                             {
-                                if ((response.IsSuccessStatusCode))
+                                if (response.IsSuccessStatusCode)
                                 {
                                     // .Result is read only after the status check. The content is
                                     // owned by the using block, so it must be read before the
@@ -583,7 +583,7 @@ namespace WelroBex
                                 }
                                 else
                                 {
-                                    await DisplayAlert("Error", ("Invalid Response"), "Ok");
+                                    await DisplayAlert("Error", "Invalid Response", "Ok");
                                 }
 
                             }
@@ -592,7 +592,7 @@ namespace WelroBex
                 }
                 else
                 {
-                    await DisplayAlert("Error", ("Please Check your Internet Connection"), "Ok");
+                    await DisplayAlert("Error", "Please Check your Internet Connection", "Ok");
                 }
 
                 return result2;

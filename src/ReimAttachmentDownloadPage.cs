@@ -26,7 +26,7 @@ namespace WelroBex
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.FillAndExpand,
                 };
-                wvHybridWebview.Uri = (Source.Trim());
+                wvHybridWebview.Uri = Source.Trim();
                 // The web view calls this action with the document ID that the page script sends.
                 wvHybridWebview.RegisterAction(data => CallNativeFunToDownloadReimAttachment(data));
                 sl.Children.Add(wvHybridWebview);
@@ -37,7 +37,7 @@ namespace WelroBex
             {
                 // If setup throws, Content may never be set and the page stays blank behind the
                 // alert.
-                DisplayAlert("Error", ex.Message.ToString(), "Ok");
+                DisplayAlert("Error", ex.Message, "Ok");
             }
 
         }

@@ -17,7 +17,7 @@ namespace WelroBex
         public TestPage2(string PageTitle, string Source)
         {
             // Root of the app's local storage as given by PCLStorage.
-            rootFolder = FileSystem.Current.LocalStorage.Path.ToString();
+            rootFolder = FileSystem.Current.LocalStorage.Path;
             Title = PageTitle;
 
             try
@@ -63,7 +63,7 @@ namespace WelroBex
             catch(Exception e)
             {
                 // DisplayAlert is not awaited, since a constructor cannot await.
-                DisplayAlert("Error", e.Message.ToString(), "Ok");
+                DisplayAlert("Error", e.Message, "Ok");
             }
         }
         private void Wv_Focused(object sender, FocusEventArgs e)
