@@ -460,12 +460,7 @@ namespace WelroBex
                                                                     // platform, or Get returns null and this throws on
                                                                     // the main thread. The boolean result is not acted
                                                                     // on.
-                                                                    bool IsSucc = DependencyService.Get<IDownloadManager>().Download(_FinalDownloadPath, DocDetails.ActualFileName);
-
-                                                                    if(IsSucc)
-                                                                    {
-                                                                    }
-
+                                                                    DependencyService.Get<IDownloadManager>().Download(_FinalDownloadPath, DocDetails.ActualFileName);
                                                                  });
                                                             }
 

@@ -487,8 +487,7 @@ namespace WelroBex
                                                     }
                                                     catch (Exception ex)
                                                     {
-                                                        System.Exception err = ex;
-                                                        Android.Util.Log.Debug("Error", err.Message);
+                                                        Android.Util.Log.Debug("Error", ex.Message);
                                                     }
 
 
@@ -540,9 +539,8 @@ namespace WelroBex
                                                             }
                                                         }
                                                     }
-                                                    catch (Exception ex)
+                                                    catch (Exception)
                                                     {
-                                                        System.Exception err = ex;
                                                     }
                                                     
                                                     

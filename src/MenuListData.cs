@@ -46,7 +46,6 @@ namespace WelroBex
             
             for (int i = 0; i < Menus.Count; i++)
             {
-                string s = "";
                 // Codes are compared case-insensitively after trimming quotes, since
                 // JToken.ToString keeps the JSON quotes of string values.
                 if (Menus[i]["MenuCode"].ToString().Trim('"').ToLower() == "Att".ToLower())

@@ -545,7 +545,7 @@ namespace WelroBex
 
         private void Calendar_Unfocused(object sender, FocusEventArgs e)
         {
-            var p = new calealert("unfocused event : " + calendar.StartDate.ToString("yyyy-MM-dd"));
+            new calealert("unfocused event : " + calendar.StartDate.ToString("yyyy-MM-dd"));
         }
 
         private void Calendar_PropertyChanging(object sender, PropertyChangingEventArgs e)
@@ -593,9 +593,7 @@ namespace WelroBex
 
         private void Calendar_LeftArrowClicked(object sender, DateTimeEventArgs e)
         {
-            var ddd = calendar.StartDate.Year;
-            var m = calendar.StartDate.Month;
-            var daysInPrevMonth = DateTime.DaysInMonth(ddd, m);
+            var daysInPrevMonth = DateTime.DaysInMonth(calendar.StartDate.Year, calendar.StartDate.Month);
 
             calendar.MinDate = new DateTime(calendar.StartDate.Year, calendar.StartDate.Month, 1);
             calendar.MaxDate = new DateTime(calendar.StartDate.Year, calendar.StartDate.Month, daysInPrevMonth);
@@ -627,7 +625,7 @@ namespace WelroBex
 
                 strBuilder.Append("Type : ").Append(subject.LegendsType).Append("<br />");
                 strBuilder.Append("Count : ").Append(subject.DaysCount).Append("<br />");
-                strBuilder.Append("Date : ").Append(subject?.LegendDate?.Substring(1, subject.LegendDate.Length - 1)).Append("<br />"); ;
+                strBuilder.Append("Date : ").Append(subject?.LegendDate?.Substring(1, subject.LegendDate.Length - 1)).Append("<br />");
 
                 lblSelected.Text = strBuilder.ToString();
             }
@@ -737,10 +735,9 @@ namespace WelroBex
         private void UpdateCalendar(ResponseCal results)
         {
             List<SpecialDate> dates = new List<SpecialDate>();
-            var x1 = results.MyCalenderData;
-            for (int i = 0; i < x1.Count; i++)
+            for (int i = 0; i < results.MyCalenderData.Count; i++)
             {
-                var data = x1[i];
+                var data = results.MyCalenderData[i];
                 var dt = DateTime.Parse(data.CalDate);
                 if (string.IsNullOrEmpty(data.dayColor))
                     continue;

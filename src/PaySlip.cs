@@ -364,9 +364,7 @@ namespace WelroBex
                         // and then every "mycallback". The remaining text must be a single JSON
                         // object. For example, mycallback({"IsSuccess":true,...}) becomes
                         // {"IsSuccess":true,...}.
-                        string strRemoveFirstStr = result.Replace("(", "");
-                        string strRemoveLastStr = strRemoveFirstStr.Replace(")", "");
-                        string result2 = strRemoveLastStr.Replace("mycallback", "");
+                        string result2 = result.Replace("(", "").Replace(")", "").Replace("mycallback", "");
 
                         JObject jsonObj = JObject.Parse(result2);
                         string _IsSuccess = jsonObj.GetValue("IsSuccess").ToString();
@@ -421,9 +419,7 @@ namespace WelroBex
                 {
                     if (result != null && result.Length >= 0)
                     {
-                        string strRemoveFirstStr = result.Replace("(", "");
-                        string strRemoveLastStr = strRemoveFirstStr.Replace(")", "");
-                        string result2 = strRemoveLastStr.Replace("mycallback", "");
+                        string result2 = result.Replace("(", "").Replace(")", "").Replace("mycallback", "");
 
                         JObject jsonObj = JObject.Parse(result2);
                         string _IsSuccess = jsonObj.GetValue("IsSuccess").ToString();
@@ -485,7 +481,7 @@ namespace WelroBex
                             {
                                 if (response.IsSuccessStatusCode)
                                 {
-                                    string result2 = await content.ReadAsStringAsync();
+                                    await content.ReadAsStringAsync();
                                 }
 
                             }

@@ -141,9 +141,7 @@ namespace WelroBex
                                                 // argument.
                                                 Device.BeginInvokeOnMainThread(() =>
                                                 {
-                                                    var iDownload = DependencyService.Get<IDownloadManager>();
-
-                                                    iDownload.Download(finaldownloadpath_, downloadpath_);
+                                                    DependencyService.Get<IDownloadManager>().Download(finaldownloadpath_, downloadpath_);
                                                 });
                                            }
                                             else
