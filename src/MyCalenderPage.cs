@@ -228,187 +228,187 @@ namespace WelroBex
             leaveSubmit = new LeaveSubmit();
             attendanceSubmit = new AttendanceSubmit();
 
-            TagContentView<Legend> t1R = new TagContentView<Legend>
+            TagContentView<Legend> presentSwatch = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, BackgroundColor = present.color }
             };
-            TagContentView<Legend> t2R = new TagContentView<Legend>
+            TagContentView<Legend> presentCaption = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, Text = "Present", TextColor = Color.Black }
             };
-            present.t1 = t1R;
-            present.t2 = t2R;
+            present.swatch = presentSwatch;
+            present.caption = presentCaption;
 
-            TagContentView<Legend> t11 = new TagContentView<Legend>
+            TagContentView<Legend> absentSwatch = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, BackgroundColor = absent.color }
             };
-            TagContentView<Legend> t22 = new TagContentView<Legend>
+            TagContentView<Legend> absentCaption = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, Text = "Absent", TextColor = Color.Black }
             };
-            absent.t1 = t11;
-            absent.t2 = t22;
+            absent.swatch = absentSwatch;
+            absent.caption = absentCaption;
 
-            TagContentView<Legend> t111B = new TagContentView<Legend>
+            TagContentView<Legend> birthdayIcon = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Image { HeightRequest = 15, Source = "birthday_48.png" }
             };
-            TagContentView<Legend> t12B = new TagContentView<Legend>
+            TagContentView<Legend> birthdayCaption = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, Text = "Birthday", TextColor = Color.Black }
             };
 
-            TagContentView<Legend> t111R = new TagContentView<Legend>
+            TagContentView<Legend> remindersSwatch = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, BackgroundColor = reminders.color }
             };
-            TagContentView<Legend> t12R = new TagContentView<Legend>
+            TagContentView<Legend> remindersCaption = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, Text = "Reminders", TextColor = Color.Black }
             };
-            reminders.t1 = t111R;
-            reminders.t2 = t12R;
+            reminders.swatch = remindersSwatch;
+            reminders.caption = remindersCaption;
 
-            TagContentView<Legend> t111 = new TagContentView<Legend>
+            TagContentView<Legend> lwpSwatch = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, BackgroundColor = lwp.color }
             };
-            TagContentView<Legend> t211 = new TagContentView<Legend>
+            TagContentView<Legend> lwpCaption = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, Text = "LWP", TextColor = Color.Black }
             };
-            lwp.t1 = t111;
-            lwp.t2 = t211;
+            lwp.swatch = lwpSwatch;
+            lwp.caption = lwpCaption;
 
-            TagContentView<Legend> t1111 = new TagContentView<Legend>
+            TagContentView<Legend> leaveSwatch = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, BackgroundColor = leave.color }
             };
-            TagContentView<Legend> t2111 = new TagContentView<Legend>
+            TagContentView<Legend> leaveCaption = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, Text = "Leave", TextColor = Color.Black }
             };
-            leave.t1 = t1111;
-            leave.t2 = t2111;
+            leave.swatch = leaveSwatch;
+            leave.caption = leaveCaption;
 
-            TagContentView<Legend> t1112 = new TagContentView<Legend>
+            TagContentView<Legend> leaveSubmitSwatch = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, BackgroundColor = leaveSubmit.color }
             };
-            TagContentView<Legend> t2112 = new TagContentView<Legend>
+            TagContentView<Legend> leaveSubmitCaption = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, Text = "Leave(submit)", TextColor = Color.Black }
             };
-            leaveSubmit.t1 = t1112;
-            leaveSubmit.t2 = t2112;
+            leaveSubmit.swatch = leaveSubmitSwatch;
+            leaveSubmit.caption = leaveSubmitCaption;
 
-            TagContentView<Legend> t1113 = new TagContentView<Legend>
+            TagContentView<Legend> attendanceSubmitSwatch = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, BackgroundColor = attendanceSubmit.color }
             };
-            TagContentView<Legend> t2113 = new TagContentView<Legend>
+            TagContentView<Legend> attendanceSubmitCaption = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, Text = "Attendance(submit)", TextColor = Color.Black }
             };
-            attendanceSubmit.t1 = t1113;
-            attendanceSubmit.t2 = t2113;
+            attendanceSubmit.swatch = attendanceSubmitSwatch;
+            attendanceSubmit.caption = attendanceSubmitCaption;
 
-            TagContentView<Legend> t1114 = new TagContentView<Legend>
+            TagContentView<Legend> phySwatch = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, BackgroundColor = phy.color }
             };
-            TagContentView<Legend> t2114 = new TagContentView<Legend>
+            TagContentView<Legend> phyCaption = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, Text = "PHY", TextColor = Color.Black }
             };
-            phy.t1 = t1114;
-            phy.t2 = t2114;
+            phy.swatch = phySwatch;
+            phy.caption = phyCaption;
 
-            TagContentView<Legend> t1115 = new TagContentView<Legend>
+            TagContentView<Legend> weoSwatch = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, BackgroundColor = weo.color }
             };
-            TagContentView<Legend> t2115 = new TagContentView<Legend>
+            TagContentView<Legend> weoCaption = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, Text = "WEO", TextColor = Color.Black }
             };
-            weo.t1 = t1115;
-            weo.t2 = t2115;
+            weo.swatch = weoSwatch;
+            weo.caption = weoCaption;
 
-            TagContentView<Legend> t1116 = new TagContentView<Legend>
+            TagContentView<Legend> halfDaySwatch = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, BackgroundColor = halfDay.color }
             };
-            TagContentView<Legend> t2116 = new TagContentView<Legend>
+            TagContentView<Legend> halfDayCaption = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, Text = "Half Day", TextColor = Color.Black }
             };
-            halfDay.t1 = t1116;
-            halfDay.t2 = t2116;
+            halfDay.swatch = halfDaySwatch;
+            halfDay.caption = halfDayCaption;
 
-            TagContentView<Legend> t1117 = new TagContentView<Legend>
+            TagContentView<Legend> blockedSwatch = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, BackgroundColor = blocked.color }
             };
-            TagContentView<Legend> t2117 = new TagContentView<Legend>
+            TagContentView<Legend> blockedCaption = new TagContentView<Legend>
             {
                 Padding = new Thickness(5, 0, 0, 0),
                 Content = new Label { HeightRequest = 15, Text = "Blocked", TextColor = Color.Black }
             };
-            blocked.t1 = t1117;
-            blocked.t2 = t2117;
+            blocked.swatch = blockedSwatch;
+            blocked.caption = blockedCaption;
 
-            t111B.GestureRecognizers.Add(gestureRecognizer);
-            t1111.GestureRecognizers.Add(gestureRecognizer);
-            t1R.GestureRecognizers.Add(gestureRecognizer);
-            t1117.GestureRecognizers.Add(gestureRecognizer);
-            t1112.GestureRecognizers.Add(gestureRecognizer);
-            t1113.GestureRecognizers.Add(gestureRecognizer);
-            t111R.GestureRecognizers.Add(gestureRecognizer);
-            t1114.GestureRecognizers.Add(gestureRecognizer);
-            t11.GestureRecognizers.Add(gestureRecognizer);
-            t1117.GestureRecognizers.Add(gestureRecognizer);
-            t11.GestureRecognizers.Add(gestureRecognizer);
-            t2R.GestureRecognizers.Add(gestureRecognizer);
-            t1115.GestureRecognizers.Add(gestureRecognizer);
-            t1116.GestureRecognizers.Add(gestureRecognizer);
-            t111.GestureRecognizers.Add(gestureRecognizer);
-            t22.GestureRecognizers.Add(gestureRecognizer);
-            t12B.GestureRecognizers.Add(gestureRecognizer);
-            t2113.GestureRecognizers.Add(gestureRecognizer);
-            t2117.GestureRecognizers.Add(gestureRecognizer);
-            t12R.GestureRecognizers.Add(gestureRecognizer);
-            t2116.GestureRecognizers.Add(gestureRecognizer);
-            t2111.GestureRecognizers.Add(gestureRecognizer);
-            t2112.GestureRecognizers.Add(gestureRecognizer);
-            t211.GestureRecognizers.Add(gestureRecognizer);
-            t2114.GestureRecognizers.Add(gestureRecognizer);
-            t2115.GestureRecognizers.Add(gestureRecognizer);
-            t2117.GestureRecognizers.Add(gestureRecognizer);
+            birthdayIcon.GestureRecognizers.Add(gestureRecognizer);
+            leaveSwatch.GestureRecognizers.Add(gestureRecognizer);
+            presentSwatch.GestureRecognizers.Add(gestureRecognizer);
+            blockedSwatch.GestureRecognizers.Add(gestureRecognizer);
+            leaveSubmitSwatch.GestureRecognizers.Add(gestureRecognizer);
+            attendanceSubmitSwatch.GestureRecognizers.Add(gestureRecognizer);
+            remindersSwatch.GestureRecognizers.Add(gestureRecognizer);
+            phySwatch.GestureRecognizers.Add(gestureRecognizer);
+            absentSwatch.GestureRecognizers.Add(gestureRecognizer);
+            blockedSwatch.GestureRecognizers.Add(gestureRecognizer);
+            absentSwatch.GestureRecognizers.Add(gestureRecognizer);
+            presentCaption.GestureRecognizers.Add(gestureRecognizer);
+            weoSwatch.GestureRecognizers.Add(gestureRecognizer);
+            halfDaySwatch.GestureRecognizers.Add(gestureRecognizer);
+            lwpSwatch.GestureRecognizers.Add(gestureRecognizer);
+            absentCaption.GestureRecognizers.Add(gestureRecognizer);
+            birthdayCaption.GestureRecognizers.Add(gestureRecognizer);
+            attendanceSubmitCaption.GestureRecognizers.Add(gestureRecognizer);
+            blockedCaption.GestureRecognizers.Add(gestureRecognizer);
+            remindersCaption.GestureRecognizers.Add(gestureRecognizer);
+            halfDayCaption.GestureRecognizers.Add(gestureRecognizer);
+            leaveCaption.GestureRecognizers.Add(gestureRecognizer);
+            leaveSubmitCaption.GestureRecognizers.Add(gestureRecognizer);
+            lwpCaption.GestureRecognizers.Add(gestureRecognizer);
+            phyCaption.GestureRecognizers.Add(gestureRecognizer);
+            weoCaption.GestureRecognizers.Add(gestureRecognizer);
+            blockedCaption.GestureRecognizers.Add(gestureRecognizer);
 
             grid_cal = new Grid
             {
@@ -430,31 +430,31 @@ namespace WelroBex
                  }
             };
             grid_cal.Padding = new Thickness(0, 0, 0, 0);
-            grid_cal.Children.Add(t1R, 0, 0);
-            grid_cal.Children.Add(t2R, 1, 0);
-            grid_cal.Children.Add(t11, 2, 0);
-            grid_cal.Children.Add(t22, 3, 0);
-            grid_cal.Children.Add(t111, 4, 0);
-            grid_cal.Children.Add(t211, 5, 0);
+            grid_cal.Children.Add(presentSwatch, 0, 0);
+            grid_cal.Children.Add(presentCaption, 1, 0);
+            grid_cal.Children.Add(absentSwatch, 2, 0);
+            grid_cal.Children.Add(absentCaption, 3, 0);
+            grid_cal.Children.Add(lwpSwatch, 4, 0);
+            grid_cal.Children.Add(lwpCaption, 5, 0);
 
-            grid_cal.Children.Add(t1111, 0, 1);
-            grid_cal.Children.Add(t2111, 1, 1);
-            grid_cal.Children.Add(t1114, 2, 1);
-            grid_cal.Children.Add(t2114, 3, 1);
-            grid_cal.Children.Add(t1115, 4, 1);
-            grid_cal.Children.Add(t2115, 5, 1);
+            grid_cal.Children.Add(leaveSwatch, 0, 1);
+            grid_cal.Children.Add(leaveCaption, 1, 1);
+            grid_cal.Children.Add(phySwatch, 2, 1);
+            grid_cal.Children.Add(phyCaption, 3, 1);
+            grid_cal.Children.Add(weoSwatch, 4, 1);
+            grid_cal.Children.Add(weoCaption, 5, 1);
 
-            grid_cal.Children.Add(t111R, 0, 2);
-            grid_cal.Children.Add(t12R, 1, 2);
-            grid_cal.Children.Add(t1116, 2, 2);
-            grid_cal.Children.Add(t2116, 3, 2);
-            grid_cal.Children.Add(t1117, 4, 2);
-            grid_cal.Children.Add(t2117, 5, 2);
+            grid_cal.Children.Add(remindersSwatch, 0, 2);
+            grid_cal.Children.Add(remindersCaption, 1, 2);
+            grid_cal.Children.Add(halfDaySwatch, 2, 2);
+            grid_cal.Children.Add(halfDayCaption, 3, 2);
+            grid_cal.Children.Add(blockedSwatch, 4, 2);
+            grid_cal.Children.Add(blockedCaption, 5, 2);
 
-            grid_cal.Children.Add(t1112, 0, 3);
-            grid_cal.Children.Add(t2112, 1, 3);
-            grid_cal.Children.Add(t1113, 2, 3);
-            grid_cal.Children.Add(t2113, 3, 6, 3, 4);
+            grid_cal.Children.Add(leaveSubmitSwatch, 0, 3);
+            grid_cal.Children.Add(leaveSubmitCaption, 1, 3);
+            grid_cal.Children.Add(attendanceSubmitSwatch, 2, 3);
+            grid_cal.Children.Add(attendanceSubmitCaption, 3, 6, 3, 4);
 
             lblSelected = new HtmlLabel
             {
@@ -812,9 +812,9 @@ namespace WelroBex
 
         private class Present
         {
-            public TagContentView<Legend> t1, t2;
-            public void SetTag(Legend tag) { t1.Tag = tag; t2.Tag = tag; }
-            public Legend GetTag() { return t1.Tag; }
+            public TagContentView<Legend> swatch, caption;
+            public void SetTag(Legend tag) { swatch.Tag = tag; caption.Tag = tag; }
+            public Legend GetTag() { return swatch.Tag; }
             public Color color = Color.FromHex("#64CC52");
         }
         private class Absent : Present { public Color color = Color.FromHex("#FF6F74"); }

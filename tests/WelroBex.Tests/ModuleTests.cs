@@ -114,11 +114,11 @@ namespace WelroBex.Tests
             Assert.All(calendar.SpecialDates, d => Assert.Equal(today.Month, d.Date.Month));
 
             var weekOff = Field<object>(page, "weo");
-            var legend = Field<TagContentView<Legend>>(weekOff, "t1").Tag;
+            var legend = Field<TagContentView<Legend>>(weekOff, "swatch").Tag;
             int weekends = Enumerable.Range(1, today.Day).Count(d => new DateTime(today.Year, today.Month, d).DayOfWeek is DayOfWeek.Saturday or DayOfWeek.Sunday);
             Assert.Equal(weekends, legend == null ? 0 : legend.DaysCount);
 
-            var present = Field<TagContentView<Legend>>(Field<object>(page, "present"), "t2");
+            var present = Field<TagContentView<Legend>>(Field<object>(page, "present"), "caption");
             present.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(present);
             var label = Field<HtmlLabel>(page, "lblSelected");
             if (present.Tag != null)
