@@ -102,30 +102,30 @@ namespace WelroBex
             try
             {
                 Title = "Events";
-                IFolder folder1 = FileSystem.Current.LocalStorage;
+                IFolder localFolder = FileSystem.Current.LocalStorage;
 
                 string strProxyUrl = "file://" + rootFolder + "/HRM/Install/testXML.html?PURL=" + EmployeeConfig.ServiceUrl + "&Mode=Events&CompanyID=" + EmployeeConfig.CompId + "&EmployeeID=" + EmployeeConfig.EmpID;
                 string baseURL_Base = strProxyUrl.Replace(strProxyUrl.Substring(strProxyUrl.IndexOf("?")), "");
                 // Keeps the last path segment, "testXML.html", which is the name checked inside
                 // HRM/Install.
-                string tempfile = baseURL_Base.Substring(baseURL_Base.LastIndexOf("/")).Replace("/", "");
+                string fileName = baseURL_Base.Substring(baseURL_Base.LastIndexOf("/")).Replace("/", "");
 
                 // Blocks on the storage calls so the page is built within the constructor. A
                 // missing HRM/Install is made empty, so the not-found page shows.
-                IFolder rootFolder1 = folder1.CreateFolderAsync("HRM/Install", CreationCollisionOption.OpenIfExists).Result;
-                ExistenceCheckResult exitCheck = rootFolder1.CheckExistsAsync(tempfile).Result;
+                IFolder installFolder = localFolder.CreateFolderAsync("HRM/Install", CreationCollisionOption.OpenIfExists).Result;
+                ExistenceCheckResult existence = installFolder.CheckExistsAsync(fileName).Result;
                 eventswebview = new WebView
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.FillAndExpand,                    
                 };
-                string strProxyUrl1 = "file:///android_asset/FileNotFound.html";
+                string notFoundUrl = "file:///android_asset/FileNotFound.html";
 
                 // Only NotFound falls back to the bundled asset page. Any other result loads the
                 // local page.
-                if (exitCheck == ExistenceCheckResult.NotFound)
+                if (existence == ExistenceCheckResult.NotFound)
                 {
-                    eventswebview.Source = strProxyUrl1;
+                    eventswebview.Source = notFoundUrl;
                 }
                 else
                 {
@@ -162,27 +162,27 @@ namespace WelroBex
             try
             {
                 Title = "HR Corner";
-                IFolder folder1 = FileSystem.Current.LocalStorage;
+                IFolder localFolder = FileSystem.Current.LocalStorage;
 
                 // Same layout as the Events page, with Mode set to HRCorner. The same
                 // query-stripping and file check follow.
                 string strProxyUrl = "file://" + rootFolder + "/HRM/Install/testXML.html?PURL=" + EmployeeConfig.ServiceUrl + "&Mode=HRCorner&CompanyID=" + EmployeeConfig.CompId + "&EmployeeID=" + EmployeeConfig.EmpID;
                 string baseURL_Base = strProxyUrl.Replace(strProxyUrl.Substring(strProxyUrl.IndexOf("?")), "");
-                string tempfile = baseURL_Base.Substring(baseURL_Base.LastIndexOf("/")).Replace("/", "");
+                string fileName = baseURL_Base.Substring(baseURL_Base.LastIndexOf("/")).Replace("/", "");
                 
-                IFolder rootFolder1 = folder1.CreateFolderAsync("HRM/Install", CreationCollisionOption.OpenIfExists).Result;
-                ExistenceCheckResult exitCheck = rootFolder1.CheckExistsAsync(tempfile).Result;
+                IFolder installFolder = localFolder.CreateFolderAsync("HRM/Install", CreationCollisionOption.OpenIfExists).Result;
+                ExistenceCheckResult existence = installFolder.CheckExistsAsync(fileName).Result;
 
                 HRCornerswebview = new WebView
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.FillAndExpand
                 };
-                string strProxyUrl1 = "file:///android_asset/FileNotFound.html";
+                string notFoundUrl = "file:///android_asset/FileNotFound.html";
 
-                if (exitCheck == ExistenceCheckResult.NotFound)
+                if (existence == ExistenceCheckResult.NotFound)
                 {
-                    HRCornerswebview.Source = strProxyUrl1;
+                    HRCornerswebview.Source = notFoundUrl;
                 }
                 else
                 {

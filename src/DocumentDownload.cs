@@ -363,9 +363,9 @@ namespace WelroBex
                                                         // extension. For example "a/b/report.XML" gives
                                                         // "xml". A path shorter than three characters throws
                                                         // ArgumentOutOfRangeException.
-                                                        var _tmpDatabasename = _FinalDownloadPath.Substring(_FinalDownloadPath.Length - 3, 3).ToLower();
+                                                        var _extension = _FinalDownloadPath.Substring(_FinalDownloadPath.Length - 3, 3).ToLower();
 
-                                                        if (_tmpDatabasename == "xml")
+                                                        if (_extension == "xml")
                                                         {
                                                             // There is a one-second pause before opening the
                                                             // file URL, and the shown code gives no reason for
@@ -442,9 +442,9 @@ namespace WelroBex
                                                             // as above. Here non-xml files go to the platform
                                                             // download manager and are not opened in the
                                                             // browser.
-                                                            var _tmpDatabasename = _FinalDownloadPath.Substring(_FinalDownloadPath.Length - 3, 3).ToLower();
+                                                            var _extension = _FinalDownloadPath.Substring(_FinalDownloadPath.Length - 3, 3).ToLower();
 
-                                                            if (_tmpDatabasename == "xml")
+                                                            if (_extension == "xml")
                                                             {
                                                                 await System.Threading.Tasks.Task.Delay(1000);
 

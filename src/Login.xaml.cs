@@ -389,10 +389,10 @@ namespace WelroBex
                         bool CurrentUpdateVersionIsOld = false;
 						string LatestVersionNo_Update = "";
 
-                        IDownloadManager _jFileUpdate = DependencyService.Get<IDownloadManager>();
-                        bool CurrentyAPKVersionIdOld = false;
+                        IDownloadManager downloadManager = DependencyService.Get<IDownloadManager>();
+                        bool CurrentApkVersionIsOld = false;
 
-                        JObject jFileUpdate = (JObject)_jFileUpdate.CheckLatestFileVersion(VersionConfig.FileVersion_Update, VersionConfig.ApkVersionCode);
+                        JObject jFileUpdate = (JObject)downloadManager.CheckLatestFileVersion(VersionConfig.FileVersion_Update, VersionConfig.ApkVersionCode);
 
                         if (jFileUpdate != null)
                         {
@@ -400,7 +400,7 @@ namespace WelroBex
                              LatestVersionNo_Update = jFileUpdate.GetValue("latestVersionNumber_file").ToString();
                              CurrentUpdateVersionIsOld = Convert.ToBoolean(jFileUpdate.GetValue("IsOldVersion_file").ToString());
                             
-                            CurrentyAPKVersionIdOld = Convert.ToBoolean(jFileUpdate.GetValue("IsOldVersion_apk").ToString());
+                            CurrentApkVersionIsOld = Convert.ToBoolean(jFileUpdate.GetValue("IsOldVersion_apk").ToString());
 
                         }
 
@@ -445,7 +445,7 @@ namespace WelroBex
                                                 jsonObj = JObject.Parse(result);
                                                 string _IsSuccess = jsonObj.GetValue("IsSuccess").ToString();
 
-                                                if (CurrentyAPKVersionIdOld == true)
+                                                if (CurrentApkVersionIsOld == true)
                                                 {
                                                     var answer = await DisplayAlert("New Update Available", "Do you want to Update ? ", "Yes", "No");
                                                     Android.Util.Log.Info("TalroTra", "Displayed prompt to update ");
@@ -640,29 +640,29 @@ namespace WelroBex
             try
             {
 				Android.Util.Log.Info("TalroTra", "Starting Update file");
-				HttpClient clienth = new HttpClient();
+				HttpClient client = new HttpClient();
                 IFolder rootFolder = FileSystem.Current.LocalStorage;
 				Android.Util.Log.Info("TalroTra", "start download update" + DateTime.Now.ToString());
 				Android.Util.Log.Info("TalroTra", "file path to update : "+path);
-                var updatefiles = await clienth.GetByteArrayAsync(path);
-                clienth.Dispose();
+                var updatefiles = await client.GetByteArrayAsync(path);
+                client.Dispose();
 				Android.Util.Log.Info("TalroTra", "end download update" + DateTime.Now.ToString());
                 IFolder folder = await rootFolder.CreateFolderAsync("HRM", CreationCollisionOption.OpenIfExists);
                 IFile file = await folder.CreateFileAsync("Update.zip", CreationCollisionOption.ReplaceExisting);
-                IFolder installfold = await folder.CreateFolderAsync("Install", CreationCollisionOption.OpenIfExists);
-                using (Stream streamh = await file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
+                IFolder installFolder = await folder.CreateFolderAsync("Install", CreationCollisionOption.OpenIfExists);
+                using (Stream stream = await file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
                 {
-                    await streamh.WriteAsync(updatefiles, 0, updatefiles.Length);
+                    await stream.WriteAsync(updatefiles, 0, updatefiles.Length);
                 }
-                using (Stream streamh = await file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
+                using (Stream stream = await file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
                 {
-                    using (ZipArchive archive = new ZipArchive(streamh))
+                    using (ZipArchive archive = new ZipArchive(stream))
                     {
-                        string installBasePath = Path.GetFullPath(installfold.Path).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                        string installBasePath = Path.GetFullPath(installFolder.Path).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
                         for (int i = 0; i < archive.Entries.Count; i++)
                         {
                             var entry = archive.Entries[i];
-                            string entryTargetPath = Path.GetFullPath(Path.Combine(installfold.Path, entry.FullName));
+                            string entryTargetPath = Path.GetFullPath(Path.Combine(installFolder.Path, entry.FullName));
                             if (!entryTargetPath.StartsWith(installBasePath, StringComparison.Ordinal))
                             {
                                 Android.Util.Log.Info("TalroTra", "Skipping zip entry outside install folder : " + entry.FullName);
@@ -670,7 +670,7 @@ namespace WelroBex
                             }
                             if (entry.FullName.Contains("/"))
                             {
-                                IFolder subfolder = await installfold.CreateFolderAsync(Path.GetDirectoryName(entry.FullName), CreationCollisionOption.OpenIfExists);
+                                IFolder subfolder = await installFolder.CreateFolderAsync(Path.GetDirectoryName(entry.FullName), CreationCollisionOption.OpenIfExists);
 
                                 //Code for extract only files from zip file 
 
@@ -693,7 +693,7 @@ namespace WelroBex
 
                                 if (!entry.CompressedLength.Equals(0))
                                 {
-                                    IFile zipEntryFile = await installfold.CreateFileAsync(entry.Name, CreationCollisionOption.ReplaceExisting);
+                                    IFile zipEntryFile = await installFolder.CreateFileAsync(entry.Name, CreationCollisionOption.ReplaceExisting);
                                     using (Stream outPutStream = await zipEntryFile.OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
                                     {
                                         using (Stream entryStream = entry.Open())

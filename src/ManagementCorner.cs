@@ -21,18 +21,18 @@ namespace WelroBex
 			{
                 Title = "Management Corner";
 
-                string fileName = "file://" + rootFolder + "/HRM/Install/testXML.html?PURL=" + EmployeeConfig.ServiceUrl + "&Mode=mgmtcorner&CompanyID=" + EmployeeConfig.CompId + "&EmployeeID=" + EmployeeConfig.EmpID;
+                string pageUrl = "file://" + rootFolder + "/HRM/Install/testXML.html?PURL=" + EmployeeConfig.ServiceUrl + "&Mode=mgmtcorner&CompanyID=" + EmployeeConfig.CompId + "&EmployeeID=" + EmployeeConfig.EmpID;
 
-                IFolder rootFolder1 = FileSystem.Current.LocalStorage;
+                IFolder localFolder = FileSystem.Current.LocalStorage;
 
                 // Strips everything from the first "?" so the existence check sees only the file
                 // path, e.g. ".../testXML.html?PURL=..." becomes ".../testXML.html".
-                string fUrl = fileName.Replace(fileName.Substring(fileName.IndexOf("?")), "");
+                string fUrl = pageUrl.Replace(pageUrl.Substring(pageUrl.IndexOf("?")), "");
                 string fName = fUrl.Substring(fUrl.LastIndexOf("/")).Replace("/", "");
 
                 // Blocks on the async calls; a missing HRM/Install folder is made empty, so the
                 // not-found page shows, and any other failure lands in the catch below.
-                IFolder folder = rootFolder1.CreateFolderAsync("HRM/Install", CreationCollisionOption.OpenIfExists).Result;
+                IFolder folder = localFolder.CreateFolderAsync("HRM/Install", CreationCollisionOption.OpenIfExists).Result;
 
                 ExistenceCheckResult result = folder.CheckExistsAsync(fName).Result;
 
@@ -42,13 +42,13 @@ namespace WelroBex
 					VerticalOptions = LayoutOptions.FillAndExpand,
 				};
                 
-                String NotValid = "file:///android_asset/FileNotFound.html";
+                String notFoundUrl = "file:///android_asset/FileNotFound.html";
                 if (result == ExistenceCheckResult.NotFound)
                 {
-                 MgmtCornerswebview.Source = NotValid; }
+                 MgmtCornerswebview.Source = notFoundUrl; }
             else
             {
-                MgmtCornerswebview.Source = fileName;
+                MgmtCornerswebview.Source = pageUrl;
                 }
             StackLayout wv = new StackLayout();
 				wv.Children.Add(MgmtCornerswebview);

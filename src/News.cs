@@ -27,7 +27,7 @@ namespace WelroBex
 				// Blocks on the async storage calls with .Result; a missing HRM/Install is made
 				// empty, so the not-found page shows, and any failure here lands in the catch below.
 				var folder = localfolder.CreateFolderAsync ("HRM/Install", CreationCollisionOption.OpenIfExists).Result;
-				var file = folder.CheckExistsAsync (name).Result;
+				var existence = folder.CheckExistsAsync (name).Result;
 				newswebview = new WebView()
 				{ 
 					HorizontalOptions = LayoutOptions.FillAndExpand, 
@@ -36,7 +36,7 @@ namespace WelroBex
 				var filenotexistsUrl = "file:///android_asset/FileNotFound.html";
 				// Only an explicit NotFound falls back to the bundled page; any other result loads
 				// the local page with its query.
-				if (file == ExistenceCheckResult.NotFound) {
+				if (existence == ExistenceCheckResult.NotFound) {
 					newswebview.Source = filenotexistsUrl;
 
 				} else{

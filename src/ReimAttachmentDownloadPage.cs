@@ -56,18 +56,18 @@ namespace WelroBex
                     string UrlDownload = EmployeeConfig.ServiceUrl + "Reimbursement.asmx/DownloadReimAttachedDocument?docInfo={%22FileID%22:%22" + _DocID + "%22,%22DBName%22:%22" + EmployeeConfig.DB + "%22}";
                     if (Plugin.Connectivity.CrossConnectivity.Current.IsConnected)
                     {
-                        using (var client1 = new System.Net.Http.HttpClient())
+                        using (var client = new System.Net.Http.HttpClient())
                         {
-                            using (var response1 = await client1.GetAsync(UrlDownload))
+                            using (var response = await client.GetAsync(UrlDownload))
                             {
-                                using (var content1 = response1.Content)
+                                using (var content = response.Content)
                                 {
-                                    if (response1.IsSuccessStatusCode == true)
+                                    if (response.IsSuccessStatusCode == true)
                                     {
-                                        string result1 = await content1.ReadAsStringAsync();
-                                        if (result1 != null && result1.Length >= 0)
+                                        string result = await content.ReadAsStringAsync();
+                                        if (result != null && result.Length >= 0)
                                         {
-                                            JObject jsonObj = JObject.Parse(result1); // de-serialized in JOson string
+                                            JObject jsonObj = JObject.Parse(result); // de-serialized in JOson string
                                             string _IsSuccess = jsonObj.GetValue("Success").ToString(); // Success
 
                                             // JToken.ToString() writes a JSON boolean true as
@@ -97,7 +97,7 @@ namespace WelroBex
                                     }
                                     else
                                     {
-                                        await DisplayAlert("Error", response1.ReasonPhrase.ToString(), "Ok");
+                                        await DisplayAlert("Error", response.ReasonPhrase.ToString(), "Ok");
                                     }
                                 }
                             }
