@@ -46,9 +46,9 @@ namespace WelroBex
                 Title = "Documents";
                 Device.StartTimer(TimeSpan.FromSeconds(.02), OnTimer);
                 cp  = new CircularProgressControl { HorizontalOptions = LayoutOptions.Center,VerticalOptions=LayoutOptions.Center,WidthRequest=60,HeightRequest=60,Progress = 2};
-                var asl5 = new Grid();
-                asl5.Children.Add(cp);
-                this.Content = asl5;
+                var spinnerGrid = new Grid();
+                spinnerGrid.Children.Add(cp);
+                this.Content = spinnerGrid;
                 // The spinner set above shows while the request is awaited, and any DisplayAlert
                 // raised inside the service runs on the main thread.
                 var res = await DocumentDownloadService();
@@ -57,17 +57,17 @@ namespace WelroBex
                 // So a failed call also ends with the "You have no Documents" label, after its own
                 // alert.
                 if (res== "[]" || res == "") {
-                    var lbl4 = new Label { Text = "You have no Documents", TextColor = Color.Black, HorizontalOptions = LayoutOptions.StartAndExpand };
-                    var asl2 = new StackLayout();
-                    asl2.Children.Add(lbl4);
-                    this.Content = asl2;
+                    var noDataLabel = new Label { Text = "You have no Documents", TextColor = Color.Black, HorizontalOptions = LayoutOptions.StartAndExpand };
+                    var noDataLayout = new StackLayout();
+                    noDataLayout.Children.Add(noDataLabel);
+                    this.Content = noDataLayout;
                 } else { 
 
                 // DownloadListArray is static, so every instance of this page shares it. Each
                 // construction overwrites the previous parse.
                 DownloadListArray = JArray.Parse(res);
                     grouped = new ObservableCollection<GroupedDocument>();
-                    JArray SearchArray;
+                    JArray DocListArray;
                     for (int i = 0;i<DownloadListArray.Count;i++) {
 
                         // DocList is kept on the group as the raw string as well as being expanded
@@ -81,20 +81,20 @@ namespace WelroBex
                         // DocList arrives as a string holding JSON and not as a nested array, so
                         // it is parsed a second time here. Trim('"') strips the surrounding quotes
                         // before parsing.
-                        SearchArray = JArray.Parse(DownloadListArray[i]["DocList"].ToString().Trim('"'));
+                        DocListArray = JArray.Parse(DownloadListArray[i]["DocList"].ToString().Trim('"'));
 
-                        for (int j = 0; j < SearchArray.Count; j++)
+                        for (int j = 0; j < DocListArray.Count; j++)
                         {
                             newDocList.Add(new Document()
                             {
-                                DocItemID = SearchArray[j]["DocItemID"].ToString().Trim('"'),
-                                DocItemName = SearchArray[j]["DocItemName"].ToString().Trim('"'),
-                                LinkURL = SearchArray[j]["LinkURL"].ToString().Trim('"'),
-                                IsLink = Convert.ToBoolean(SearchArray[j]["IsLink"].ToString().Trim('"')),
-                                ActualFileName = SearchArray[j]["ActualFileName"].ToString().Trim('"'),
-                                IconSource = SearchArray[j]["IconSource"].ToString().Trim('"'),
-                                IsPersonal = Convert.ToBoolean(SearchArray[j]["IsPersonal"].ToString().Trim('"')),
-                                Description = SearchArray[j].Value<string>("Description") ?? ""
+                                DocItemID = DocListArray[j]["DocItemID"].ToString().Trim('"'),
+                                DocItemName = DocListArray[j]["DocItemName"].ToString().Trim('"'),
+                                LinkURL = DocListArray[j]["LinkURL"].ToString().Trim('"'),
+                                IsLink = Convert.ToBoolean(DocListArray[j]["IsLink"].ToString().Trim('"')),
+                                ActualFileName = DocListArray[j]["ActualFileName"].ToString().Trim('"'),
+                                IconSource = DocListArray[j]["IconSource"].ToString().Trim('"'),
+                                IsPersonal = Convert.ToBoolean(DocListArray[j]["IsPersonal"].ToString().Trim('"')),
+                                Description = DocListArray[j].Value<string>("Description") ?? ""
                             });
                         }
 

@@ -145,7 +145,7 @@ namespace WelroBex
                     Content = lbl1
                 };
 
-                Image i = new Image
+                Image pdfIcon = new Image
                 {
                     Source = "pdf_icon_payslip",
                     HeightRequest = 25,
@@ -176,7 +176,7 @@ namespace WelroBex
 
 
 
-                Label lblGrossPayLeaveAvailable = new Label
+                Label lblGrossPay = new Label
                 {
                     HorizontalOptions = LayoutOptions.Fill,
                     FontAttributes = FontAttributes.Bold,
@@ -184,14 +184,14 @@ namespace WelroBex
                     TextColor = Color.FromHex("#FF5722"),
                     Text = "Gross Pay  : "
                 };
-                ContentView lblGrossPayLeaveAvailableContent = new ContentView
+                ContentView lblGrossPayContent = new ContentView
                 {
                     Padding = new Thickness(15, 0, 5, 0),
                     HorizontalOptions = LayoutOptions.FillAndExpand,
-                    Content = lblGrossPayLeaveAvailable
+                    Content = lblGrossPay
                 };
 
-                Label lblGrossPayLeaveAvailableValue = new Label
+                Label lblGrossPayValue = new Label
                 {
                     HorizontalOptions = LayoutOptions.Fill
                 };
@@ -250,8 +250,8 @@ namespace WelroBex
                 lbl1.SetValue(VisualElement.BackgroundColorProperty, Color.FromHex("#0091EA"));
                 lblTotalDaysValue.SetBinding(Label.TextProperty, "PayDays");
                 lblTotalDaysValue.SetValue(Label.TextColorProperty, Color.Black);
-                lblGrossPayLeaveAvailableValue.SetBinding(Label.TextProperty, "Gross");
-                lblGrossPayLeaveAvailableValue.SetValue(Label.TextColorProperty, Color.Black);
+                lblGrossPayValue.SetBinding(Label.TextProperty, "Gross");
+                lblGrossPayValue.SetValue(Label.TextColorProperty, Color.Black);
                 lblDeductionValue.SetBinding(Label.TextProperty, "Deduction");
                 lblDeductionValue.SetValue(Label.TextColorProperty, Color.Black);
                 lblNetPayValue.SetBinding(Label.TextProperty, "NetPay");
@@ -296,9 +296,9 @@ namespace WelroBex
                 Grid.SetColumnSpan(nameContent, 4);
 
                 // The PDF icon sits over the header band in the last column.
-                grid.Children.Add(i, 0, 0);
-                Grid.SetRow(i, 0);
-                Grid.SetColumn(i, 3);
+                grid.Children.Add(pdfIcon, 0, 0);
+                Grid.SetRow(pdfIcon, 0);
+                Grid.SetColumn(pdfIcon, 3);
 
 
                 grid.Children.Add(TotalDaysContent, 0, 1);
@@ -325,12 +325,12 @@ namespace WelroBex
                 Grid.SetColumn(lblDeductionValue, 3);
 
 
-                grid.Children.Add(lblGrossPayLeaveAvailableContent, 0, 3);
-                Grid.SetRow(lblGrossPayLeaveAvailableContent, 3);
-                Grid.SetColumn(lblGrossPayLeaveAvailableContent, 0);
-                grid.Children.Add(lblGrossPayLeaveAvailableValue, 0, 3);
-                Grid.SetRow(lblGrossPayLeaveAvailableValue, 3);
-                Grid.SetColumn(lblGrossPayLeaveAvailableValue, 1);
+                grid.Children.Add(lblGrossPayContent, 0, 3);
+                Grid.SetRow(lblGrossPayContent, 3);
+                Grid.SetColumn(lblGrossPayContent, 0);
+                grid.Children.Add(lblGrossPayValue, 0, 3);
+                Grid.SetRow(lblGrossPayValue, 3);
+                Grid.SetColumn(lblGrossPayValue, 1);
 
 
 
