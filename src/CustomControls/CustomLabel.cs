@@ -36,9 +36,6 @@ namespace WelroBex.CustomControls
             BindingMode.OneWay,
             propertyChanging: (bindable, oldValue, newValue) =>
             {
-                var contentView = bindable as ContentView;
-                var newT = oldValue is T;
-                var newValueT = newValue is T;
             }
         );
 
@@ -79,9 +76,6 @@ namespace WelroBex.CustomControls
           BindingMode.OneWay,
           propertyChanging: (bindable, oldValue, newValue) =>
           {
-              var isElement = bindable is T;
-              var viewModel = oldValue as string;
-              var newViewModel = newValue as string;
           }
         );
 
